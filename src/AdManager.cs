@@ -62,6 +62,7 @@ public class AdManager : MonoBehaviour
     private bool gamePlaying = false;
     private int countDownForIncentivizedAd = 0;
     private int watchAdClickCount = 0;
+    private int gameCount = 0;
 
 
     private enum AdAnalyticEvents
@@ -148,7 +149,7 @@ public class AdManager : MonoBehaviour
     {
         // Reward and completion notices from the SDK are turned off. Results reach listeners only
         // through OnRewardedAdResult and OnInterstitialAdResult.
-        Fyber.With(APP_ID).WithSecurityToken(SECURITY_TOKEN).Start().NotifyUserOnReward(false).NotifyUserOnCompletion(false);
+        FyberPlugin.Fyber.With(APP_ID).WithSecurityToken(SECURITY_TOKEN).Start().NotifyUserOnReward(false).NotifyUserOnCompletion(false);
         FyberPlugin.FyberLogger.EnableLogging(false);
 
         // The interstitial countdown starts at launch, so CanShowInterstitialAd is false for the
@@ -289,6 +290,14 @@ public class AdManager : MonoBehaviour
         }
 
         gamePlaying = false;
+    }
+
+    /// <summary>
+    /// Counts the finished runs (deaths) since launch.
+    /// </summary>
+    public void AddGameCount()
+    {
+        gameCount++;
     }
 
 

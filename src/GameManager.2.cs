@@ -105,14 +105,6 @@ public partial class GameManager : MonoBehaviour
         return null;
     }
 
-    IEnumerator takeScreenshotButtonMover(bool isOpening)
-    {
-        if(isOpening)
-        {
-            yield return new WaitWhile(() => !CaptureScreenshot.instance.isDone);
-        }
-    }
-
     //for screenshot waiter
     bool screenshotTaken = false;
 
@@ -208,7 +200,7 @@ public partial class GameManager : MonoBehaviour
         }
 
         // AUTO allows only the two landscape directions and PORTRAIT only the two portrait ones.
-        if (orientationType == OrientationType.AUTO)
+        if (orientationType == OrientationType.LANDSCAPE)
         {
             Screen.autorotateToLandscapeLeft = true;
             Screen.autorotateToLandscapeRight = true;
@@ -237,7 +229,7 @@ public partial class GameManager : MonoBehaviour
         // The skins slider needs a larger drag threshold so taps on skins are not read as drags;
         // closeSkinsScene sets it back to 15.
         eventSystem.pixelDragThreshold = 50;
-        if (orientationType == OrientationType.AUTO)
+        if (orientationType == OrientationType.LANDSCAPE)
         {
             deadScene.SetActive(false);
             skinsSlider.localPosition = new Vector3(0f, 0f, 0f);
@@ -259,19 +251,6 @@ public partial class GameManager : MonoBehaviour
         skinsScene2.SetActive(false);
         deadScene2.SetActive(true);
         StartCoroutine(SetSkinButtonAnimation(orientationType));
-    }
-
-    /// <summary>
-    /// Panels are hidden in two steps 0.1 seconds apart, main first and dead second.
-    /// </summary>
-    IEnumerator resetCanvases()
-    {
-        yield return new WaitForSeconds(0.1f);
-        mainPanel.SetActive(false);
-        mainPanel2.SetActive(false);
-        yield return new WaitForSeconds(0.1f);
-        deadPanel.SetActive(false);
-        deadPanel2.SetActive(false);
     }
 
     private void getRevivePopup()
@@ -694,7 +673,7 @@ public partial class GameManager : MonoBehaviour
             }
             yield return new WaitForSeconds(0.8f);
         }
-        Log.Debug("Opening Call Back!!" + "http://promo.example/page?id=");
+        Debug.Log("Opening Call Back!!" + "http://promo.example/page?id=");
     }
 
     #region temp_methods

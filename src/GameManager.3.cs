@@ -364,7 +364,7 @@ public partial class GameManager : MonoBehaviour
             // the screenshot screen is closed.
             if(screenshotTaken)
             {
-                StartCoroutine(getScreenshotScreen());
+                getScreenshotScreen();
 
                 tempPlayerDieTime = (int)playerDieTime;
 
@@ -527,20 +527,6 @@ public partial class GameManager : MonoBehaviour
         }
     }
 
-    IEnumerator getScreenshotScreen()
-    {
-        // Waits for the capture singleton to exist before using it. This avoids a null access if
-        // this runs before that object has initialised.
-        yield return new WaitWhile(() => CaptureScreenshot.instance == null);
-
-        CaptureScreenshot.instance.CreateScreenshotwithLogo();
-
-        // Both orientations' images share one texture, so either canvas shows the same capture.
-        screenshotImage.texture = CaptureScreenshot.instance.ScreenshotWithLogoTexture;
-
-        screenshotImage2.texture = CaptureScreenshot.instance.ScreenshotWithLogoTexture;
-    }
-    
     IEnumerator getSkinUnlockScreenCoroutine(SkinController skin)
     {
         // Delays the unlock screen by 1.2 seconds.
@@ -608,7 +594,7 @@ public partial class GameManager : MonoBehaviour
             // The refill runs on its own so the release wait below is not blocked by it. Only the
             // bar for the current orientation refills; the other one stays at 0 until the next
             // pass resets it.
-            StartCoroutine(SetTutorialBlinkBarFillAmount());
+            StartCoroutine(RefillTutorialBlinkBar());
 
             yield return new WaitUntil(TutorialBlinkReleased);
 
@@ -617,7 +603,7 @@ public partial class GameManager : MonoBehaviour
         }
     }
 
-    IEnumerator SetTutorialBlinkBarFillAmount()
+    IEnumerator RefillTutorialBlinkBar()
     {
         if(orientationType == OrientationType.LANDSCAPE)
         {

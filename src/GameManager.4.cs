@@ -15,43 +15,6 @@ public partial class GameManager : MonoBehaviour
     #region Public Functions
 
     /// <summary>
-    /// Runs every frame while either settings screen is open, so the canvas follows rotation until
-    /// both are closed. Orientations that are neither landscape nor portrait, such as FaceUp, leave
-    /// the current canvas and orientationType as they are.
-    /// </summary>
-    public IEnumerator resetCanvases()
-    {
-        while (settingsScene.activeSelf || settingsScene2.activeSelf)
-        {
-            if (Screen.orientation == ScreenOrientation.LandscapeLeft || Screen.orientation == ScreenOrientation.LandscapeRight)
-            {
-                // Landscape has no banner slot. A visible banner is hidden, and the title is
-                // shown, which SetSkinButtonAnimation waits on before it dresses the landscape
-                // preview.
-                if (AdManager.Instance.IsShowingBanner)
-                {
-                    AdManager.Instance.HideBannerAd();
-                    portraitDeadSceneTitle.SetActive(true);
-                }
-
-                // orientationType is the stored choice. restartGame and OnFinishedFirstRun read it
-                // later to decide which canvas to reopen.
-                orientationType = OrientationType.LANDSCAPE;
-                UICanvasPortrait.SetActive(false);
-                UICanvasLandscape.SetActive(true); 
-            }
-            else if (Screen.orientation == ScreenOrientation.Portrait || Screen.orientation == ScreenOrientation.PortraitUpsideDown)
-            {
-                orientationType = OrientationType.PORTRAIT;
-                UICanvasLandscape.SetActive(false);
-                UICanvasPortrait.SetActive(true);
-            }
-
-            yield return null;
-        }
-    }
-
-    /// <summary>
     /// Both canvases are hidden for two end-of-frame waits before one is shown again, so the UI is
     /// rebuilt for the current orientation. The dead scenes are turned on for both layouts,
     /// whichever canvas is active.
@@ -158,7 +121,7 @@ public partial class GameManager : MonoBehaviour
     /// title is active, and the portrait preview waits until it is inactive, so only the visible
     /// preview is dressed.
     /// </summary>
-    IEnumerator SetSkinButtonAnimation(OrientationType orientationId)
+    IEnumerator SetResultsSkinPreview(OrientationType orientationId)
     {
         if (orientationId == OrientationType.LANDSCAPE)
         {

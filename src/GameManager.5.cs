@@ -321,44 +321,13 @@ public partial class GameManager : MonoBehaviour
 
             // Refills the blink bar from 0 to 1 at Time.deltaTime / 3 per frame, which takes about
             // three seconds.
-            StartCoroutine(SetTutorialBlinkBarFillAmount());
+            StartCoroutine(RefillTutorialBlinkBar());
 
             yield return new WaitUntil(() => isPlayerTutorialCompleted);
             tutorialBlinkButton.GetComponent<RectTransform>().localScale = Vector3.one;
 
             tutorialBlinkButton2.GetComponent<RectTransform>().localScale = Vector3.one;
         }
-    }
-
-    /// <summary>
-    /// Only the bar for the current orientation fills; if the orientation changes midway, the other
-    /// bar stays at 0.
-    /// </summary>
-    public IEnumerator SetTutorialBlinkBarFillAmount()
-    {
-        #region for landscape devices
-        if (orientationType == OrientationType.LANDSCAPE)
-        {
-            while (tutorialBlinkBar.GetComponent<Image>().fillAmount < 1)
-            {
-                tutorialBlinkBar.GetComponent<Image>().fillAmount += Time.deltaTime / 3;
-                yield return null;
-            }
-        }
-        #endregion
-
-        #region for portrait devices
-        else if (orientationType == OrientationType.PORTRAIT)
-        {
-            while (tutorialBlinkBar2.GetComponent<Image>().fillAmount < 1)
-            {
-                tutorialBlinkBar2.GetComponent<Image>().fillAmount += Time.deltaTime / 3;
-                yield return null;
-            }
-        }
-        #endregion
-
-        yield return null;
     }
     #endregion
 }

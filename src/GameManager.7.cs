@@ -24,18 +24,18 @@ public partial class GameManager : MonoBehaviour {
 	IEnumerator playerDead(){
 		if (orientationType == OrientationType.PORTRAIT)
 		{
-			foreach (Skin skin in skinsList2)
+			foreach (SkinController skin in skinsList2)
 			{
-				skin.buySkinButton.gameObject.SetActive(false);
-				skin.setSkinButton.gameObject.SetActive(false);
+				skin.doActionButton.gameObject.SetActive(false);
+				skin.equipButton.gameObject.SetActive(false);
 			}
 		}
 		else 
 		{
-			foreach (Skin skin in skinsList)
+			foreach (SkinController skin in skinsList)
 			{
-				skin.buySkinButton.gameObject.SetActive(false);
-				skin.setSkinButton.gameObject.SetActive(false);
+				skin.doActionButton.gameObject.SetActive(false);
+				skin.equipButton.gameObject.SetActive(false);
 			}
 		}
 

@@ -10,6 +10,164 @@ using Prime31;
 
 public partial class GameManager : MonoBehaviour
 {
+    public static GameManager Instance;
+    public static event GameActions OnGameStart, OnGameEnd;
+
+    public static int NUMBER_OF_NINJAS, NUMBER_OF_SPAWNINGPIECES, NUMBER_OF_LITTLE_GREENPIECES, NUMBER_OF_BIG_GREENPIECES, NUMBER_OF_SPAWNINGTREE;
+    public static int startBiggerTreshold;
+
+    public float min_x_position, max_x_position, min_y_position, max_y_position, BONDARY_PADDING;
+    public float minSwordSize, maxSwordSize, swordColliderOffset, swordSwingTime, blinkAnimTime, headShadowFadeOutTime;
+    public float blinkCameraDamping, dampingReverseTime, initialMoveSpeed, initialMultiKillTimer, cameraChangeTargetCooldown;
+    public string twoKillText, threeKillText, fourKillText, fiveKillText, sixKillText, sevenKillText, eightKillText, nineKillText, tenKillText;
+
+    public Ninja player;
+    public PlayerController playerController;
+    public List<Ninja> ninjas = new List<Ninja>();
+    public List<GameObject> greenPieces = new List<GameObject>();
+    public List<string> pNames = new List<string>();
+    public List<Color> colorList;
+    public List<SkinController> skinsList, skinsList2;
+    public List<SkinRefList> skinRefList;
+    public List<UnlockedSkin> unlockedScreenSkins, unlockedScreenSkins2;
+    public List<GameObject> ListOfSkinButtons, ListOfSkinButtons2;
+    public List<int> unlockedSkinList = new List<int>();
+    public List<int> unlockedSkinList2 = new List<int>();
+    public GameObject treePrefab;
+    public Transform idleBlinkHeadsParent;
+    public Follow2DCamera follow2DCamera;
+    public EventSystem eventSystem;
+    public CnControls.SimpleJoystick joyStick, joyStick2;
+    public VideoPlayer tutorialPlayer;
+    public Spine.Unity.SkeletonGraphic skinButtonAnimation, skinButtonAnimation2;
+    public Spine.Unity.SkeletonGraphic lockOpenAnimation, lockOpenAnimation2, orientationAnimation, orientationAnimation2;
+    public UnityEvent onFinishedRun = new UnityEvent();
+
+    public OrientationType orientationType = OrientationType.LANDSCAPE;
+    public int playerScore, playerKillCount;
+    public float playerDieTime, playerSwordSize;
+    public int settingsType;
+
+    public GameObject UICanvasLandscape, UICanvasPortrait;
+    public GameObject mainScene, mainScene2, inGameScene, inGameScene2, deadScene, deadScene2;
+    public GameObject tutorialScene, tutorialScene2, settingsScene, settingsScene2, skinsScene, skinsScene2;
+    public GameObject skinUnlockedScreen, skinUnlockedScreen2, screenShotPopUp, screenShotPopUp2;
+    public GameObject ratePopUp, ratePopUp2, rateButton, rateButton2, shareGameButton, shareGameButton2;
+    public GameObject facebookLikeButton, facebookLikeButton2, twitterLikeButton, twitterLikeButton2;
+    public GameObject getPreviousLevelPopup, getPreviousLevelPopup2, reviveText, reviveText2;
+    public GameObject settingsChangeOrientationButton, settingsChangeOrientationButton2, settingsOkButton, settingsOkButton2;
+    public GameObject settingsLockImage, settingsLockImage2, settingsRotateText, settingsRotateText2;
+    public GameObject portraitDeadSceneTitle, scoreboard2, multiKill, multiKill2, gameOverText, gameOverText2;
+    public GameObject enemyKilledPrefab, enemyKilledPrefab2, blinkBarFill, blinkBarFill2;
+    public GameObject tutorialAttackButton, tutorialAttackButton2, tutorialBlinkButton, tutorialBlinkButton2, tutorialBlinkBar, tutorialBlinkBar2;
+    public Image ninjaHealthObstacleBar, ninjaHealthObstacleBar2;
+    public Button defaultPlayButton, defaultPlayButton2;
+    public InputField mainSceneInputField, mainSceneInputField2, deadSceneInputField, deadSceneInputField2;
+    public Text lastKillText, lastPlayerScoreText, lastSurviveTimeText, bestKillText, bestPlayerScoreText, bestSurviveTimeText;
+    public Text lastKillText2, lastPlayerScoreText2, lastSurviveTimeText2, bestKillText2, bestPlayerScoreText2, bestSurviveTimeText2;
+    public Text reviveScoreText, reviveScoreText2, reviveKillText, reviveKillText2;
+    public Text playerboardKillText, playerboardKillText2, playerboardTimeText, playerboardTimeText2;
+    public Text tutorialText, tutorialText2, tutorialScreenText, tutorialScreenText2;
+    public Text[] leaderboardNames, leaderboardNames2, leaderboardScores, leaderboardScores2;
+    public Transform leaderBoard, leaderBoard2, skinsSlider, skinsSlider2;
+    public RectTransform takeScreenshotButton, takeScreenshotButton2;
+    public RawImage screenshotImage, screenshotImage2;
+    public Color greyColor;
+    public Vector3 buttonClickScale;
+    public Vector3 blinkBarFillStartVector;
+
+    public bool isPlayerTutorialStarted, isPlayerTutorialAttackedFirstEnemy, isPlayerTutorialReleasedFirstButton;
+    public bool isPlayerTutorialAttackedSecondEnemy, isPlayerTutorialPressedSecondButton, isPlayerTutorialCompleted;
+
+    private bool _music;
+    private Sprite _MusicOn, _MusicOff;
+    private bool isRated, ratePopUpShowed, isStartBiggerReady, isFirstTutorial, screenShotButtonOpened, skinTaken;
+    private bool isSwitchSkins, isHomeButtonclicked, firstRankFlag, firstRankFlag2;
+    private bool getblink = true;
+    private string myapk_ID = "";
+    private float cameraChangeTargetTimer;
+    private Ninja cameraRandomTarget, closestEnemy;
+    private SkinController lastUnlockedSkin;
+    private int tempPlayerScore, tempPlayerKill;
+    private float tempPlayerDieTime, tempPlayerSwordSize;
+    private int playerRank, playerCount;
+    private List<int> ids = new List<int>(), scores = new List<int>(), ids2 = new List<int>(), scores2 = new List<int>();
+    private List<string> names = new List<string>(), names2 = new List<string>();
+    private int max, maxIndex, tempScore, tempId, max2, maxIndex2, tempScore2, tempId2;
+    private string tempName, tempName2;
+    private Vector3 spawnPosition, tempCursorPosition;
+    private Vector3 tempScale = Vector3.one;
+    private Vector2 tempPos, tempLeaderboardPos;
+    private GameObject tempObj;
+    private Spine.Slot jazzEar, jazzEar2, jazzEyebrow, jazzSecondColor, jazzBody, jazzLeg, jazzLeg2;
+    private Spine.Slot jazz2Ear, jazz2Ear2, jazz2Eyebrow, jazz2SecondColor, jazz2Body, jazz2Leg, jazz2Leg2;
+    private WaitForSeconds wfs = new WaitForSeconds(0.01f);
+    private WaitForEndOfFrame wfeof = new WaitForEndOfFrame();
+
+    private void Awake()
+    {
+        Instance = this;
+    }
+
+    private bool IsCapturingScreenshot()
+    {
+        return !CaptureScreenshot.instance.isDone;
+    }
+
+    private bool TutorialCanStart()
+    {
+        return TemporarilyCheckTest5();
+    }
+
+    private bool TutorialAttackPressed()
+    {
+        return TemporarilyCheckTest10();
+    }
+
+    private bool TutorialAttackReleased()
+    {
+        return TemporarilyCheckTest15();
+    }
+
+    private bool TutorialAttackDone()
+    {
+        return TemporarilyCheckTest20();
+    }
+
+    private bool TutorialBlinkPressed()
+    {
+        return TemporarilyCheckTest25();
+    }
+
+    private bool TutorialBlinkReleased()
+    {
+        return TemporarilyCheckTest30();
+    }
+
+    /// <summary>
+    /// Refills the tutorial enemy's health bar from empty over half a second, then lets
+    /// setTutorialScene run its next pass.
+    /// </summary>
+    private IEnumerator fillNinjaHealthObstacle()
+    {
+        return RefillNinjaHealthBar(ninjaHealthObstacleBar);
+    }
+
+    private IEnumerator fillNinjaHealthObstacle2()
+    {
+        return RefillNinjaHealthBar(ninjaHealthObstacleBar2);
+    }
+
+    private IEnumerator RefillNinjaHealthBar(Image healthBar)
+    {
+        healthBar.fillAmount = 0;
+        while (healthBar.fillAmount < 1)
+        {
+            healthBar.fillAmount = Mathf.Min(1, healthBar.fillAmount + Time.deltaTime / 0.5f);
+            yield return null;
+        }
+        getblink = true;
+    }
 
     private void Start()
     {
@@ -240,13 +398,14 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     private IEnumerator SetSkinButtonAnimation(OrientationType orientationId)
     {
+        StartCoroutine(SetResultsSkinPreview(orientationId));
         if (orientationId == OrientationType.LANDSCAPE)
         {
             if (skinsList.Count > 0)
             {
                 for (int i = 0; i < skinsList.Count; i++)
                 {
-                    if (skinsList[i].activeSelf)
+                    if (skinsList[i].skinName == SaveManager.Instance.state.equippedSkinName)
                     {
                         ListOfSkinButtons[i].GetComponent<Button>().image.sprite = skinsList[i].GetComponent<SkinController>().skinSelectedImage;
 
@@ -302,7 +461,7 @@ public partial class GameManager : MonoBehaviour
             {
                 for (int i = 0; i < skinsList2.Count; i++)
                 {
-                    if (skinsList2[i].activeSelf)
+                    if (skinsList2[i].skinName == SaveManager.Instance.state.equippedSkinName)
                     {
                         ListOfSkinButtons2[i].GetComponent<Button>().image.sprite = skinsList2[i].GetComponent<SkinController>().skinSelectedImage;
 

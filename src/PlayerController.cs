@@ -41,6 +41,8 @@ public class PlayerController : MonoBehaviour
     public Image blinkCooldownImage2;
     public Image blinkIcon;
     public Image blinkIcon2;
+    public Image joystickIndicatorPortrait;
+    public Image joystickIndicatorLandscape;
 
     public Button shootButton;
     public Color lowAlphaWhite;

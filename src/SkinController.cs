@@ -48,6 +48,8 @@ public class SkinController : MonoBehaviour
     public Image jazzSwordTilt;
     public Sprite swordSprite;
     public Sprite swordGlowSprite;
+    public Sprite skinSelectedImage;
+    public Sprite skinOriginalImage;
 
     public Text progressText;
     public Text headerText;
@@ -430,6 +432,16 @@ public class SkinController : MonoBehaviour
         SaveManager.Instance.SetSkinStatus(skinName, false);
         isLocked = false;
         equipSkin();
+    }
+
+    /// <summary>
+    /// Unlocks after a short delay, so the player is back from the social page before the card
+    /// changes.
+    /// </summary>
+    public IEnumerator unlockSkinWithLatency()
+    {
+        yield return new WaitForSeconds(1f);
+        unlockSkin();
     }
 
     public void doSkinAction()

@@ -10,6 +10,8 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor, WindowsEditor, LinuxEditor, Android, IPhonePlayer }
 
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
 
     public static class Application
@@ -20,6 +22,7 @@ namespace UnityEngine
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string identifier => Engine.Identifier;
         public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static NetworkReachability internetReachability => Engine.Reachability;
 
         public static void OpenURL(string url) => Engine.OpenedUrls.Add(url);
 

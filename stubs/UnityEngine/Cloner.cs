@@ -59,6 +59,22 @@ namespace StandIn
             return copy;
         }
 
+        // A script's serialized fields start as the engine would load them: strings empty, lists and
+        // arrays empty, serializable classes made.
+        internal static void Defaults(Component c)
+        {
+            for (var t = c.GetType(); t != null && t.Assembly != engine; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || !Serializable(f.FieldType)) continue;
+                    var ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(c, "");
+                    else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType || (ft.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null))
+                        f.SetValue(c, Activator.CreateInstance(ft));
+                }
+        }
+
         static GameObject CopyTree(GameObject src, Dictionary<object, object> map)
         {
             var types = src.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes;

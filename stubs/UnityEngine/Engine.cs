@@ -24,6 +24,7 @@ namespace StandIn
         public static readonly List<string> Logs = new List<string>();
         public static readonly List<Exception> Errors = new List<Exception>();
         public static bool Paused { get; private set; }
+        public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         internal static void Register(GameObject go) => scene.Add(go);
         internal static IEnumerable<GameObject> SceneObjects() => scene.ToArray();
@@ -48,6 +49,13 @@ namespace StandIn
             Screen.Reset();
             PlayerPrefs.Reload();
             Periphery.Reset();
+            FyberHost.Reset();
+            Analytics.Reset();
+            FacebookHost.Reset();
+            OneSignalHost.Reset();
+            SocialHost.Reset();
+            ShareHost.Reset();
+            CnInputHost.Reset();
         }
 
         // Objects made between BeginScene and EndScene wake together, in the order they were made,

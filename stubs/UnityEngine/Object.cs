@@ -101,6 +101,7 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
+            Cloner.Defaults(c);
             components.Add(c);
             if (c is MonoBehaviour mb && activeInHierarchy) Lifecycle.Wake(mb);
             return c;

@@ -1,0 +1,7 @@
+/// <summary>
+/// UI texts set from code.
+/// </summary>
+public static class Strings
+{
+    public static string reviveTitle = "复活?";
+}
