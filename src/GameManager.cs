@@ -858,6 +858,7 @@ public partial class GameManager : MonoBehaviour
         Debug.Log("--------getDeadSceneCourutine---");
         deadScene.SetActive(false);
         deadScene2.SetActive(false);
+        StartCoroutine(OnFinishedFirstRun(true));
     }
 
     //点击事件，开启tutorialscreen

@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the spawned copies of each prefab, keyed by the prefab's name. A despawned copy is only
-/// deactivated, and the next Spawn of the same name takes it again.
+/// Keeps the spawned copies of each prefab, keyed by the prefab's name. A new copy enters the pool
+/// inactive before it is spawned, and a despawned copy is only deactivated, so the next Spawn of the
+/// same name takes it again.
 /// </summary>
 public class PoolManager : MonoBehaviour
 {
@@ -31,6 +32,7 @@ public class PoolManager : MonoBehaviour
         if (spawned == null)
         {
             spawned = Instantiate(prefabs.Find(x => x.name == prefabName), position, rotation);
+            spawned.SetActive(false);
             pool.Add(spawned);
         }
 

@@ -14,7 +14,7 @@ namespace CnControls
         RectTransform joystickBase;
         Vector2 baseStartPosition;
 
-        void Start()
+        void Awake()
         {
             joystickBase = transform.GetChild(0).GetComponent<RectTransform>();
             baseStartPosition = joystickBase.anchoredPosition;
