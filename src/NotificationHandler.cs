@@ -13,6 +13,7 @@ public class NotificationHandler : MonoBehaviour
         extraMessage = null;
         // Notifications arriving while the app is in focus are not displayed by the SDK.
         OneSignal.StartInit("YOUR_ONESIGNAL_APP_ID", "YOUR_GOOGLE_PROJECT_NUMBER")
+        .HandleNotificationReceived(HandleNotificationReceived).HandleNotificationOpened(HandleNotificationOpened)
         .InFocusDisplaying(OneSignal.OSInFocusDisplayOption.None).EndInit();
     }
 
