@@ -36,6 +36,12 @@ public static class Program
         }
         Engine.Run(3);
         Console.WriteLine("Round over");
+        if (gm.getPreviousLevelPopup.activeSelf)
+        {
+            Console.WriteLine($"Revive? score {gm.reviveScoreText.text}, kills {gm.reviveKillText.text}: declined");
+            gm.CloseGetPreviousLevelPopup();
+            Engine.Run(2);
+        }
         PrintResults(gm);
         foreach (var e in Engine.Errors.Distinct().Take(5)) Console.Error.WriteLine(e);
     }
@@ -49,8 +55,6 @@ public static class Program
 
     static void PrintResults(GameManager gm)
     {
-        if (gm.getPreviousLevelPopup.activeSelf)
-            Console.WriteLine($"Revive? score {gm.reviveScoreText.text}, kills {gm.reviveKillText.text}");
         Console.WriteLine($"Last: kills {gm.lastKillText.text}, score {gm.lastPlayerScoreText.text}, time {gm.lastSurviveTimeText.text}");
         Console.WriteLine($"Best: kills {gm.bestKillText.text}, score {gm.bestPlayerScoreText.text}, time {gm.bestSurviveTimeText.text}");
     }

@@ -103,6 +103,7 @@ public static class Scene
         gm.colorList = new List<Color> { new Color(0.2f, 0.6f, 1f), new Color(1f, 0.4f, 0.4f), new Color(0.4f, 0.9f, 0.4f), new Color(1f, 0.8f, 0.2f), new Color(0.7f, 0.4f, 1f) };
         gm.skinRefList = SkinNames.Select((n, i) => new GameManager.SkinRefList { skinName = n, skinColor = Color.Lerp(Color.white, Color.black, i / 10f), swordSprite = new Sprite(), swordGlowSprite = new Sprite() }).ToList();
         FillRest(gm, landscape.transform, portrait.transform);
+        gm.blinkBarFill.GetComponent<RectTransform>().sizeDelta = gm.blinkBarFillStartVector;
         Engine.EndScene();
         return gm;
     }
@@ -169,6 +170,7 @@ public static class Scene
         Bind(gm, "playerboardKillText" + s, Node<Text>(t, "InGameScene/Scoreboard/Playerboard/Kills"));
         Bind(gm, "playerboardTimeText" + s, Node<Text>(t, "InGameScene/Scoreboard/Playerboard/Time"));
         Bind(gm, "takeScreenshotButton" + s, Node(t, "InGameScene/Scoreboard/TakeScreenshotButton").transform);
+        ((RectTransform)Node(t, "InGameScene/Scoreboard/TakeScreenshotButton").transform).anchoredPosition = new Vector2(220, 0);
         Bind(gm, "gameOverText" + s, Banner(t, "InGameScene/GameOverText"));
         Bind(gm, "multiKill" + s, Banner(t, "InGameScene/MultiKill"));
         Node(t, "InGameScene/GameOverText").SetActive(false);
@@ -279,6 +281,7 @@ public static class Scene
             head.gameObject.AddComponent<SpriteRenderer>();
             head.ownerNinja = ninja;
             head.jazzEye = Node<SpriteRenderer>(head.transform, "Eye").gameObject;
+            foreach (var skin in SkinNames) typeof(HeadShadow).GetField(skin).SetValue(head, new Sprite { name = skin });
             head.gameObject.SetActive(false);
         }
         ninja.blinkHeads.SetActive(false);

@@ -387,6 +387,7 @@ public class BigGreenPiece : MonoBehaviour
         dieEffect.SetActive(false);
         // This returns the object to the pool. OnEnable restores everything on reuse.
         PoolManager.Instance.Despawn(this.gameObject);
+        PoolManager.Instance.Spawn("BigGreenPiece", transform.position, Quaternion.identity);
     }
 
     void getRandomDirection()

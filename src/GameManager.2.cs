@@ -175,7 +175,7 @@ public partial class GameManager : MonoBehaviour
         Screen.autorotateToPortrait = true;
         Screen.autorotateToPortraitUpsideDown = true;
 
-        StartCoroutine(orientationChanger());
+        StartCoroutine(orientationChecker());
     }
 
     public void closeSettingsScene()
@@ -271,7 +271,7 @@ public partial class GameManager : MonoBehaviour
 
     /// <summary>
     /// Waits one frame before swapping popups. On failure the revive title is also reset; both
-    /// paths end on the screenshot screen.
+    /// paths end on the results.
     /// </summary>
     IEnumerator CloseRevive(bool isSuccess = true)
     {
@@ -282,7 +282,7 @@ public partial class GameManager : MonoBehaviour
             getPreviousLevelPopup2.SetActive(false);
             deadScene.SetActive(true);
             deadScene2.SetActive(true);
-            getScreenshotScreen();
+            StartCoroutine(closeGetPreviousLevelPopup(isSuccess));
         }
         else
         {
@@ -292,7 +292,7 @@ public partial class GameManager : MonoBehaviour
             reviveText2.GetComponent<Text>().text = Strings.reviveTitle;
             deadScene.SetActive(true);
             deadScene2.SetActive(true);
-            getScreenshotScreen();
+            StartCoroutine(closeGetPreviousLevelPopup(isSuccess));
         }
     }
 

@@ -197,7 +197,6 @@ public partial class GameManager : MonoBehaviour
             AdManager.Instance.AddGameCount();
         }
 		
-		playerController.isStartingFromRevive = false;
 
         // Scores at or above the threshold earn the start-bigger bonus. The flag is set to true
         // again unconditionally at the end of the method.

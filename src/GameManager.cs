@@ -417,10 +417,10 @@ public partial class GameManager : MonoBehaviour
                         RectTransform rectTrans = ListOfSkinButtons[i].GetComponent<RectTransform>();
                         float time = 0;
 
-                        // The loop stops once the button passes the target or reaches 50 on the y
+                        // The loop stops once the button reaches the target or reaches 50 on the y
                         // axis. The 50 cap keeps a button that is already raised from climbing
                         // again when the animation is rerun.
-                        while (rectTrans.anchoredPosition.y <= targetVector.y
+                        while (rectTrans.anchoredPosition.y < targetVector.y
                             && rectTrans.anchoredPosition.y < 50.0f)
                         {
                             // The lerp factor grows by 200 × deltaTime. At 60 fps that is about
@@ -444,7 +444,7 @@ public partial class GameManager : MonoBehaviour
                         float time = 0;
                         // This mirrors the raise loop: the button moves down 70 units but stops at
                         // -50, so an already lowered button stays put.
-                        while (rectTrans.anchoredPosition.y >= targetVector.y
+                        while (rectTrans.anchoredPosition.y > targetVector.y
                             && rectTrans.anchoredPosition.y > -50.0f)
                         {
                             time += Time.deltaTime * 200;
@@ -472,7 +472,7 @@ public partial class GameManager : MonoBehaviour
 
                         RectTransform rectTrans = ListOfSkinButtons2[i].GetComponent<RectTransform>();
                         float time = 0;
-                        while (rectTrans.anchoredPosition.y <= targetVector.y
+                        while (rectTrans.anchoredPosition.y < targetVector.y
                             && rectTrans.anchoredPosition.y < 50.0f)
                         {
                             time += Time.deltaTime * 200;
@@ -491,7 +491,7 @@ public partial class GameManager : MonoBehaviour
 
                         RectTransform rectTrans = ListOfSkinButtons2[i].GetComponent<RectTransform>();
                         float time = 0;
-                        while (rectTrans.anchoredPosition.y >= targetVector.y
+                        while (rectTrans.anchoredPosition.y > targetVector.y
                             && rectTrans.anchoredPosition.y > -50.0f)
                         {
                             time += Time.deltaTime * 200;
@@ -1080,6 +1080,8 @@ public partial class GameManager : MonoBehaviour
 
             PlayerPrefs.SetInt("ScreenshotShoted", 0);//归0
         }
+
+        StartCoroutine(gameOverControl());
     }
 
 

@@ -304,6 +304,7 @@ public class LittleGreenPiece : MonoBehaviour {
         yield return new WaitForSeconds(0.6f);
         dieEffect.SetActive(false);
         PoolManager.Instance.Despawn(gameObject);
+        PoolManager.Instance.Spawn("LittleGreenPiece", transform.position, Quaternion.identity);
     }
 
     private void getRandomDirection() {

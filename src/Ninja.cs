@@ -310,6 +310,7 @@ public class Ninja : MonoBehaviour
                         && Vector2.Distance(newPosition, GameManager.Instance.ninjas[i].transform.position) < 15)
                     {
                         PoolManager.Instance.Despawn(GameManager.Instance.ninjas[i].gameObject);
+                        PoolManager.Instance.Spawn("Ninja", GameManager.Instance.ninjas[i].transform.position, Quaternion.identity);
                     }
                 }
             }
@@ -1410,6 +1411,7 @@ public class Ninja : MonoBehaviour
         else
         {
             PoolManager.Instance.Despawn(gameObject);
+            PoolManager.Instance.Spawn("Ninja", transform.position, Quaternion.identity);
         }
 
     }
