@@ -271,6 +271,24 @@ public class EndTests
         Assert.True(gm.deadScene.activeSelf);
     }
 
+    [Fact]
+    public void ANewSessionRestartsTheAdSchedule()
+    {
+        Launch.Game();
+        Engine.Run(61, 0.1f);
+        Assert.True(AdManager.Instance.CanShowInterstitialAd(25));
+        int requests = Requests(AdFormat.INTERSTITIAL);
+
+        // Away for a minute of the real clock: the resume counts a new session.
+        Engine.Pause(true);
+        typeof(Utils).GetField("pauseTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Utils.instance, DateTime.Now.AddSeconds(-60));
+        Engine.Pause(false);
+
+        Assert.False(AdManager.Instance.CanShowInterstitialAd(25));
+        Engine.Run(5.5f, 0.1f);
+        Assert.Equal(requests + 1, Requests(AdFormat.INTERSTITIAL));
+    }
+
     [Theory]
     [InlineData(GameManager.OrientationType.PORTRAIT, true)]
     [InlineData(GameManager.OrientationType.LANDSCAPE, false)]
