@@ -199,7 +199,7 @@ public partial class GameManager : MonoBehaviour
             startGame();
         }
 
-        // AUTO allows only the two landscape directions and PORTRAIT only the two portrait ones.
+        // LANDSCAPE allows only the two landscape directions and PORTRAIT only the two portrait ones.
         if (orientationType == OrientationType.LANDSCAPE)
         {
             Screen.autorotateToLandscapeLeft = true;
