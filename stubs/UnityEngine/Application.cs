@@ -98,26 +98,21 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
 
         public static int GetInt(string key, int defaultValue = 0) =>
             Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) =>
-            Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
         public static string GetString(string key, string defaultValue = "") =>
             Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
     public class TextAsset : Object
     {
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     public static class Resources
@@ -145,7 +140,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static ILogger logger { get; internal set; } = new Logger();
-        public static ILogger unityLogger => logger;
 
         static void Write(string kind, object message)
         {
@@ -154,7 +148,6 @@ namespace UnityEngine
 
         public static void Log(object message) => Write("", message);
         public static void LogWarning(object message) => Write("warning: ", message);
-        public static void LogError(object message) => Write("error: ", message);
         public static void LogException(Exception exception)
         {
             Engine.Errors.Add(exception);
@@ -165,7 +158,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier => Engine.DeviceId;
-        public static string deviceModel => "StandIn Phone";
     }
 
     public static class JsonUtility
