@@ -208,6 +208,13 @@ public partial class GameManager : MonoBehaviour
         deadScene2.transform.Find("FacebookButton").gameObject.SetActive(false);
         deadScene.transform.Find("HelpButton").gameObject.SetActive(false);
 
+        // The cards are still asleep: each reads its saved lock state here, so the calls below
+        // and the goal checks after a round see what the save says.
+        foreach (SkinController skin in skinsList.Concat(skinsList2))
+        {
+            skin.LoadSkinStatus();
+        }
+
         // The order matters. likeFacebook sets FacebookLiked to 1, then followTwitter sets it back
         // to 0. The check below therefore always takes the first branch and shows the Facebook
         // button. All three calls also queue unlocks for locked social skins.
@@ -411,17 +418,15 @@ public partial class GameManager : MonoBehaviour
 
                         Vector3 targetVector = new Vector3(
                             ListOfSkinButtons[i].transform.localPosition.x,
-                            ListOfSkinButtons[i].transform.localPosition.y + 70.0f,
+                            70.0f,
                             ListOfSkinButtons[i].transform.localPosition.z);
 
                         RectTransform rectTrans = ListOfSkinButtons[i].GetComponent<RectTransform>();
                         float time = 0;
 
-                        // The loop stops once the button reaches the target or reaches 50 on the y
-                        // axis. The 50 cap keeps a button that is already raised from climbing
-                        // again when the animation is rerun.
-                        while (rectTrans.anchoredPosition.y < targetVector.y
-                            && rectTrans.anchoredPosition.y < 50.0f)
+                        // The target is a fixed 70 on the y axis, so a rerun leaves a raised button
+                        // where it is and lifts a lowered one all the way.
+                        while (rectTrans.anchoredPosition.y < targetVector.y)
                         {
                             // The lerp factor grows by 200 × deltaTime. At 60 fps that is about
                             // 3.3 on the first frame, and Lerp clamps it to 1. The button jumps to
@@ -437,15 +442,14 @@ public partial class GameManager : MonoBehaviour
 
                         Vector3 targetVector = new Vector3(
                             ListOfSkinButtons[i].transform.localPosition.x,
-                            ListOfSkinButtons[i].transform.localPosition.y - 70.0f,
+                            -70.0f,
                             ListOfSkinButtons[i].transform.localPosition.z);
 
                         RectTransform rectTrans = ListOfSkinButtons[i].GetComponent<RectTransform>();
                         float time = 0;
-                        // This mirrors the raise loop: the button moves down 70 units but stops at
-                        // -50, so an already lowered button stays put.
-                        while (rectTrans.anchoredPosition.y > targetVector.y
-                            && rectTrans.anchoredPosition.y > -50.0f)
+                        // This mirrors the raise loop: the button moves down to a fixed -70, so an
+                        // already lowered button stays put.
+                        while (rectTrans.anchoredPosition.y > targetVector.y)
                         {
                             time += Time.deltaTime * 200;
                             rectTrans.anchoredPosition = Vector3.Lerp(rectTrans.anchoredPosition, targetVector, time);
@@ -467,13 +471,12 @@ public partial class GameManager : MonoBehaviour
 
                         Vector3 targetVector = new Vector3(
                             ListOfSkinButtons2[i].transform.localPosition.x,
-                            ListOfSkinButtons2[i].transform.localPosition.y + 70.0f,
+                            70.0f,
                             ListOfSkinButtons2[i].transform.localPosition.z);
 
                         RectTransform rectTrans = ListOfSkinButtons2[i].GetComponent<RectTransform>();
                         float time = 0;
-                        while (rectTrans.anchoredPosition.y < targetVector.y
-                            && rectTrans.anchoredPosition.y < 50.0f)
+                        while (rectTrans.anchoredPosition.y < targetVector.y)
                         {
                             time += Time.deltaTime * 200;
                             rectTrans.anchoredPosition = Vector3.Lerp(rectTrans.anchoredPosition, targetVector, time);
@@ -486,13 +489,12 @@ public partial class GameManager : MonoBehaviour
 
                         Vector3 targetVector = new Vector3(
                             ListOfSkinButtons2[i].transform.localPosition.x,
-                            ListOfSkinButtons2[i].transform.localPosition.y - 70.0f,
+                            -70.0f,
                             ListOfSkinButtons2[i].transform.localPosition.z);
 
                         RectTransform rectTrans = ListOfSkinButtons2[i].GetComponent<RectTransform>();
                         float time = 0;
-                        while (rectTrans.anchoredPosition.y > targetVector.y
-                            && rectTrans.anchoredPosition.y > -50.0f)
+                        while (rectTrans.anchoredPosition.y > targetVector.y)
                         {
                             time += Time.deltaTime * 200;
                             rectTrans.anchoredPosition = Vector3.Lerp(rectTrans.anchoredPosition, targetVector, time);

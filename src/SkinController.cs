@@ -138,6 +138,15 @@ public class SkinController : MonoBehaviour
             transform.Find("LockedArea/ProgressPanel/Text").gameObject.GetComponent<Text>().text = "造成一次10连杀\n后解锁此人物";
         }
 
+        LoadSkinStatus();
+    }
+
+    /// <summary>
+    /// Reads the card's lock state from the save. GameManager.Start calls it for every card at
+    /// launch, before any card has woken.
+    /// </summary>
+    public void LoadSkinStatus()
+    {
         // The default skin returns before the save lookup, so it never gets a skinsStatus entry
         // and can never be locked.
         if (isDefaultSkin)

@@ -170,6 +170,34 @@ public class SkinTests
     }
 
     [Fact]
+    public void ChoicesAndGoalUnlocksOutliveARelaunch()
+    {
+        string folder = Launch.NewSaveFolder();
+        var gm = Launch.Game(folder, seconds: 2);
+        SaveManager.Instance.AddTotalKillCount(1000);
+        gm.ClickedPlayButton("");
+        Engine.Run(1);
+        gm.player.die(gm.player.transform.position + Vector3.right);
+        Engine.Run(5);
+        Assert.True(gm.skinUnlockedScreen.activeSelf);
+        gm.closeSkinUnlockedScreen();
+        Card(gm, "spike").equipSkin();
+
+        gm = Launch.Game(folder, seconds: 2);
+        Assert.Equal("spike", Save.equippedSkinName);
+        Assert.False(Card(gm, "zomb").isLocked || Card(gm, "amon").isLocked);
+        gm.ClickedPlayButton("");
+        Engine.Run(1);
+        gm.player.die(gm.player.transform.position + Vector3.right);
+        Engine.Run(5);
+
+        Assert.False(gm.skinUnlockedScreen.activeSelf || gm.skinUnlockedScreen2.activeSelf);
+        Assert.Equal("spike", Save.equippedSkinName);
+        Assert.False(Locked("zomb"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void SocialActionOnACardUnlocksItsSkin()
     {
         var gm = Launch.Game(seconds: 0.5f);
@@ -270,7 +298,7 @@ public class SkinTests
         gm.closeSkinsScene();
         Engine.Run(0.5f);
         buttons = gm.ListOfSkinButtons.Select(b => b.GetComponent<RectTransform>().anchoredPosition.y).ToArray();
-        Assert.Equal(new[] { 0f, -70, -70, -70, -70, -70, -70, 0 }, buttons);
+        Assert.Equal(new[] { 70f, -70, -70, -70, -70, -70, -70, -70 }, buttons);
         Assert.Same(Card(gm, "hanzo").skinOriginalImage, gm.ListOfSkinButtons[7].GetComponent<UnityEngine.UI.Image>().sprite);
         Assert.Same(Card(gm, "jazz").skinSelectedImage, gm.ListOfSkinButtons[0].GetComponent<UnityEngine.UI.Image>().sprite);
     }
