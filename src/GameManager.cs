@@ -1118,6 +1118,7 @@ public partial class GameManager : MonoBehaviour
         }
 
         CaptureScreenshot.instance.TakeScreenshot();
+        StartCoroutine(TakeNewScreenshotOnDie());
 
         StartCoroutine(SkinUnlockScreenSaver());
 

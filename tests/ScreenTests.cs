@@ -7,6 +7,7 @@ using Xunit;
 public class ScreenTests
 {
     static readonly Color Capture = Color.red, Backdrop = Color.blue, Logo = new Color(1, 1, 1, 0.5f);
+    static readonly Color UnlockScreen = new Color(0, 1, 0);
 
     // Starts the game on a screen of the given size, with a half-transparent white icon and a blue
     // portrait background as the capture's art.
@@ -127,8 +128,19 @@ public class ScreenTests
     public void ShareSendsTheMessageWithTheStorePage(string button, string kind, string analyticsEvent, string message, bool withShot)
     {
         var gm = Game();
+        bool skinShare = button.StartsWith("shareSkin");
+        if (skinShare) SaveManager.Instance.AddTotalKillCount(1000);
         ShootAndDie(gm);
         Engine.Identifier = "com.example.ninjaarena";
+        if (skinShare)
+        {
+            // The round's goal unlocks a skin: its screen opens, over a green screen, once the
+            // screenshot screen closes.
+            ScreenBuffer.SetPixels(Enumerable.Repeat(UnlockScreen, 960 * 540).ToArray());
+            gm.closeScreenShotScreen();
+            Engine.Run(1);
+            Assert.True(gm.skinUnlockedScreen.activeSelf);
+        }
 
         typeof(GameManager).GetMethod(button).Invoke(gm, null);
 
@@ -139,6 +151,15 @@ public class ScreenTests
         Assert.Equal(withShot ? 1 : 0, ShareHost.PreloaderShowCount);
         Assert.False(ShareHost.PreloaderVisible);
         Assert.Equal(analyticsEvent, Analytics.Events.Last().Name);
+        if (skinShare)
+        {
+            var blended = Color.Lerp(UnlockScreen, Logo, 0.5f);
+            blended.a = 1;
+            Assert.True(share.Texture);
+            Assert.Equal(blended, share.Texture.GetPixel(10, 10));
+            Assert.Equal(UnlockScreen, share.Texture.GetPixel(9, 9));
+            Assert.Equal(UnlockScreen, share.Texture.GetPixel(500, 300));
+        }
     }
 
     [Theory]
