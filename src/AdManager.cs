@@ -266,6 +266,8 @@ public class AdManager : MonoBehaviour
         {
             waitForBannerRoutine = null;
         }
+
+        gamePlaying = true;
     }
 
 

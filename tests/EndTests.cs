@@ -289,6 +289,30 @@ public class EndTests
         Assert.Equal(requests + 1, Requests(AdFormat.INTERSTITIAL));
     }
 
+    // A video loads at the round's start and waits out its 255 s: during the round a new one is
+    // requested and ready for the revive at a death past 500 points; after the round it is removed.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ARewardedVideoThatExpiresIsReplacedInARoundAndRemovedAfterIt(bool inRound)
+    {
+        var gm = Round();
+        Engine.Run(6);
+        Assert.True(AdManager.Instance.CanShowRewardedAd());
+        if (!inRound) Die(gm);
+
+        Engine.Run(262, 0.5f);
+
+        Assert.Equal(inRound ? 2 : 1, Requests(AdFormat.REWARDED_VIDEO));
+        Assert.Equal(inRound, AdManager.Instance.CanShowRewardedAd());
+        if (inRound)
+        {
+            gm.player.gainScore(40, false);
+            Die(gm);
+            Assert.True(gm.getPreviousLevelPopup.activeSelf);
+        }
+    }
+
     [Theory]
     [InlineData(GameManager.OrientationType.PORTRAIT, true)]
     [InlineData(GameManager.OrientationType.LANDSCAPE, false)]
