@@ -2,5 +2,11 @@ using UnityEngine;
 
 public static class GameObjectExtensions
 {
-    public static void SetVisible(this GameObject gameObject, bool isVisible) => gameObject.SetActive(isVisible);
+    /// <summary>
+    /// Shows or hides the object by activating or deactivating it.
+    /// </summary>
+    public static void SetVisible(this GameObject gameObject, bool isVisible)
+    {
+        gameObject.SetActive(isVisible);
+    }
 }

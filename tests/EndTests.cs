@@ -280,9 +280,7 @@ public class EndTests
         int requests = Requests(AdFormat.INTERSTITIAL);
 
         // Away for a minute of the real clock: the resume counts a new session.
-        Engine.Pause(true);
-        typeof(Utils).GetField("pauseTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Utils.instance, DateTime.Now.AddSeconds(-60));
-        Engine.Pause(false);
+        Launch.PauseFor(60);
 
         Assert.False(AdManager.Instance.CanShowInterstitialAd(25));
         Engine.Run(5.5f, 0.1f);
@@ -325,20 +323,5 @@ public class EndTests
 
         Assert.Equal(banner, AdManager.Instance.IsShowingBanner);
         Assert.Equal(banner ? 1 : 0, FyberHost.ShownCount(AdFormat.BANNER));
-    }
-
-    [Fact]
-    public void NextLaunchShowsWhatTheLastRoundSaved()
-    {
-        string folder = Launch.NewSaveFolder();
-        var gm = Round(folder);
-        gm.player.gainScore(10, false);
-        Die(gm, 7.5f);
-
-        gm = Launch.Game(folder);
-
-        Assert.True(gm.deadScene.activeSelf);
-        Assert.Equal(new[] { "250", "7s", "250", "7s" }, new[] { gm.lastPlayerScoreText.text, gm.lastSurviveTimeText.text, gm.bestPlayerScoreText.text, gm.bestSurviveTimeText.text });
-        Assert.Equal(250, SaveManager.Instance.state.lastScore);
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Reflection;
 using StandIn;
 
 /// <summary>
@@ -16,5 +18,13 @@ public static class Launch
         var gm = Scene.Build();
         Engine.Run(seconds);
         return gm;
+    }
+
+    // The clock cannot be waited on, so a long pause is one that began earlier.
+    public static void PauseFor(double seconds)
+    {
+        Engine.Pause(true);
+        typeof(Utils).GetField("pauseTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Utils.instance, DateTime.Now.AddSeconds(-seconds));
+        Engine.Pause(false);
     }
 }

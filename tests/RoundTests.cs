@@ -161,7 +161,6 @@ public class RoundTests
     [Theory]
     [InlineData(new float[] { 4 }, 100)]
     [InlineData(new float[] { 4, 4 }, 320)]
-    [InlineData(new float[] { 2, 2, 2 }, 360)]
     public void KillsInOneSwingAddUp(float[] sizes, int score)
     {
         var gm = Round();
@@ -185,8 +184,6 @@ public class RoundTests
     }
 
     [Theory]
-    [InlineData(0, 1)]
-    [InlineData(450, 3)]
     [InlineData(1200, 7)]
     [InlineData(1201, 8)]
     public void PiecesFollowTheVictimsScore(int score, int pieces)

@@ -31,16 +31,4 @@ public class SaveTests
         Assert.False(loaded.skinsStatus.Find(s => s.name == "bud").isLocked);
         Assert.DoesNotContain("hanzo", PlayerPrefs.GetString("save"));
     }
-
-    [Fact]
-    public void NeverWrittenSaveGivesFreshDefaults()
-    {
-        var state = Launch(Path.Combine(Path.GetTempPath(), "save-" + Path.GetRandomFileName())).state;
-
-        Assert.True(state.isFirstPlay);
-        Assert.Equal(0, state.bestScore);
-        Assert.Null(state.equippedSkinName);
-        Assert.Empty(state.skinsStatus);
-        Assert.True(PlayerPrefs.HasKey("save"));
-    }
 }

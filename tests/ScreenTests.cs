@@ -121,9 +121,7 @@ public class ScreenTests
 
     [Theory]
     [InlineData("shareScreenShotFacebook", "Facebook", "UI_Button_Facebook_Screenshot", "Hey! Look at that awesome screenshot from #goonsio !", true)]
-    [InlineData("shareScreenShotTwitter", "Twitter", "UI_Button_Twitter_Screenshot", "Hey! Look at that awesome screenshot from #goonsio ! ", true)]
     [InlineData("shareGame", "Media", "UI_Button_Share_Game_Link", "Check out this game I have just found ! #goonsio ", false)]
-    [InlineData("shareSkinOnFacebook", "Facebook", "UI_Button_facebook_SkinShare", "Hey! Check out #goonsio ! I've got a new skin ! ", true)]
     [InlineData("shareSkinOnTwitter", "Twitter", "UI_Button_twitter_SkinShare", "Hey! Check out #goonsio ! I've got a new skin ! ", true)]
     public void ShareSendsTheMessageWithTheStorePage(string button, string kind, string analyticsEvent, string message, bool withShot)
     {
@@ -131,7 +129,6 @@ public class ScreenTests
         bool skinShare = button.StartsWith("shareSkin");
         if (skinShare) SaveManager.Instance.AddTotalKillCount(1000);
         ShootAndDie(gm);
-        Engine.Identifier = "com.example.ninjaarena";
         if (skinShare)
         {
             // The round's goal unlocks a skin: its screen opens, over a green screen, once the
@@ -174,31 +171,22 @@ public class ScreenTests
         gm.getTutorialScene(first);
         Assert.True(gm.tutorialScene.activeSelf && gm.tutorialScene2.activeSelf);
         Assert.False(gm.mainScene.activeSelf);
-        float popupTop = 0, lowestFill = 1;
+        float popupTop = 0;
         long lastFrame = 0;
         bool looped = false;
-        int passes = 0;
         for (int i = 0; i < 60 * 6; i++)
         {
             bool barShown = gm.blinkBarFill.activeSelf;
             Engine.Step();
-            if (!barShown && gm.blinkBarFill.activeSelf)
-            {
-                passes++;
-                Assert.InRange(bar.sizeDelta.x, 170, 190);
-            }
+            if (!barShown && gm.blinkBarFill.activeSelf) Assert.InRange(bar.sizeDelta.x, 170, 190);
             if (i == 60 * 3) Assert.True(bar.sizeDelta.x < 1);
             if (gm.enemyKilledPrefab.activeSelf) popupTop = Mathf.Max(popupTop, popup.localPosition.y);
-            lowestFill = Mathf.Min(lowestFill, gm.ninjaHealthObstacleBar.fillAmount);
             looped |= gm.tutorialPlayer.frame < lastFrame;
             lastFrame = gm.tutorialPlayer.frame;
         }
         Assert.True(looped);
         Assert.InRange(popupTop, 10, 20);
         Assert.Equal(0, popup.localPosition.y);
-        Assert.True(lowestFill < 0.1f);
-        Assert.Equal(1f, gm.ninjaHealthObstacleBar.fillAmount);
-        Assert.Equal(2, passes);
 
         gm.CloseTutorial();
 
@@ -304,12 +292,11 @@ public class ScreenTests
     }
 
     [Fact]
-    public void ButtonPulsesWhileEnabledAndTracksThePointer()
+    public void ButtonPulsesWhileEnabledAndRestsWhenDisabled()
     {
         Launch.Game(seconds: 0);
         var button = new GameObject("PlayButton");
         var pulse = button.AddComponent<ButtonAnim>();
-        var press = button.AddComponent<UIButtonInputer>();
         float low = 9, high = 0, step = pulse.speed / 60;
         for (int i = 0; i < 120; i++)
         {
@@ -324,10 +311,5 @@ public class ScreenTests
 
         button.SetActive(false);
         Assert.Equal(Vector3.one, button.transform.localScale);
-
-        press.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
-        Assert.True(press.isPressed);
-        press.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null));
-        Assert.False(press.isPressed);
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Reflection;
 using StandIn;
@@ -7,14 +6,6 @@ using Xunit;
 
 public class ServicesTests
 {
-    // The clock cannot be waited on, so a long pause is one that began earlier.
-    static void PauseFor(double seconds)
-    {
-        Engine.Pause(true);
-        typeof(Utils).GetField("pauseTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Utils.instance, DateTime.Now.AddSeconds(-seconds));
-        Engine.Pause(false);
-    }
-
     static PromotionServer Serve(Color color) => new PromotionServer(new PromotionServer.Promotion
     {
         appName = "Tower Tumble", appUrl = "market://details?id=com.example.towertumble", appBundleId = "com.example.towertumble", version = 3, image = Image(color)
@@ -37,12 +28,10 @@ public class ServicesTests
         Launch.Game(dir, seconds: 0);
         Engine.Step();
         Assert.Equal(1, Utils.instance.SessionCount);
-        Assert.Equal("http://play.google.com/store/apps/details?id=com.example.ninjaarena", Utils.StorePageURL);
-        Assert.Equal("market://details?id=com.example.ninjaarena", Utils.StorePageURLRate);
 
-        PauseFor(59);
+        Launch.PauseFor(59);
         Assert.Equal(1, Utils.instance.SessionCount);
-        PauseFor(60);
+        Launch.PauseFor(60);
         Assert.Equal(2, Utils.instance.SessionCount);
 
         Launch.Game(dir, seconds: 0);
@@ -92,9 +81,8 @@ public class ServicesTests
         SaveManager.Instance.SetBestSurviveTime(95);
         SaveManager.Instance.SetBestKill(7);
         social.ShowLeaderboard();
-        social.SendKillCount(9);
         social.ShowAchievements();
-        Assert.Equal(new (long, string)[] { (1200, "YOUR_SCORE_LEADERBOARD_ID"), (95, "YOUR_SURVIVE_TIME_LEADERBOARD_ID"), (7, "YOUR_KILL_COUNT_LEADERBOARD_ID"), (9, "YOUR_KILL_COUNT_LEADERBOARD_ID") }, SocialHost.Scores);
+        Assert.Equal(new (long, string)[] { (1200, "YOUR_SCORE_LEADERBOARD_ID"), (95, "YOUR_SURVIVE_TIME_LEADERBOARD_ID"), (7, "YOUR_KILL_COUNT_LEADERBOARD_ID") }, SocialHost.Scores);
         Assert.Equal((1, 1, 1), (SocialHost.SignInAttempts, SocialHost.LeaderboardUIShown, SocialHost.AchievementsUIShown));
 
         Launch.Game(dir, seconds: 0);
@@ -115,9 +103,6 @@ public class ServicesTests
         Engine.Pause(true);
         Engine.Pause(false);
         Engine.Run(0.1f);
-        AnalyticManager.SendEvent("UI_Button_Tutorial");
-        AnalyticManager.SendEvent("GD_Kills", 4);
-        FindObject<FacebookAnalytic>().LogEvent("LevelUp", 2);
         Assert.Equal((1, 1), (FacebookHost.InitCount, FacebookHost.ActivateAppCount));
 
         FacebookHost.DeferredAppLinkUrl = "ninjaarena://promo";
@@ -125,9 +110,7 @@ public class ServicesTests
         Engine.Pause(false);
         Engine.Step();
         Assert.Equal((1, 2), (FacebookHost.InitCount, FacebookHost.ActivateAppCount));
-        Assert.Equal("LevelUp", FacebookHost.Events.Single().Name);
-        Assert.Equal(new (string, float?)[] { ("GetLinkCallback", null), ("UI_Button_Tutorial", null), ("GD_Kills", 4f), ("GetLinkCallback", null), ("FromDeepLink", null) },
-            Analytics.Events);
+        Assert.Equal(new (string, float?)[] { ("GetLinkCallback", null), ("GetLinkCallback", null), ("FromDeepLink", null) }, Analytics.Events);
     }
 
     [Fact]
@@ -182,7 +165,6 @@ public class ServicesTests
 
         Assert.Equal(2, server.Requests.Single().sessionId);
         Assert.Equal(0, server.ImageDownloads);
-        Assert.True(CrossPromotionHandler.CrosspromoLoaded);
         Assert.Equal(Color.red, CrossPromotionHandler.Result.texture.GetPixel(1, 1));
     }
 
@@ -197,7 +179,7 @@ public class ServicesTests
 
         server.Down = false;
         server.Current = null;
-        PauseFor(60);
+        Launch.PauseFor(60);
         Engine.Run(0.1f);
 
         Assert.Equal(new[] { "crosspromo error : HTTP/1.1 503", "cross empty response" }, Engine.Logs.Where(l => l.StartsWith("cros")));

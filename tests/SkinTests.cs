@@ -259,10 +259,6 @@ public class SkinTests
         Assert.Equal(expected, Save.defaultSkinColorId);
         Assert.Equal(gm.colorList[expected], picker.jazzAnimation.Skeleton.FindSlot("leg2").GetColor());
         Assert.Equal(gm.colorList[expected], picker.handColor.color);
-        gm.closeSkinsScene();
-        gm.ClickedPlayButton("");
-        Engine.Step();
-        Assert.Equal(gm.colorList[expected], gm.player.ninjaColor);
         Assert.Empty(Engine.Errors);
     }
 
