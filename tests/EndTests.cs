@@ -31,8 +31,8 @@ public class EndTests
     static void Die(GameManager gm, float roundSeconds = 0)
     {
         if (roundSeconds > 0) gm.playerDieTime = roundSeconds;
-        gm.player.divideIntoPieces(Vector3.up);
-        gm.player.die(gm.player.transform.position + Vector3.left);
+        gm.player.divideIntoPieces(new Vector3(0, 1, 0));
+        gm.player.die(gm.player.transform.position + new Vector3(-1, 0, 0));
         Engine.Run(4);
     }
 

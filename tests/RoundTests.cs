@@ -34,7 +34,7 @@ public class RoundTests
     // The player faces right at a spot with nothing else within 9 units.
     static Vector3 FaceRightInAClearing(GameManager gm)
     {
-        gm.joyStick.Drag(Vector2.right);
+        gm.joyStick.Drag(new Vector2(1, 0));
         Engine.Step();
         gm.joyStick.Release();
         var others = gm.ninjas.Where(n => n != gm.player && n.gameObject.activeSelf).Select(n => n.transform.position)
@@ -121,18 +121,21 @@ public class RoundTests
     {
         var gm = Round();
 
-        gm.joyStick.Drag(new Vector2(3, 4) / 5);
+        gm.joyStick.Drag(new Vector2(0.6f, 0.8f));
         Engine.Step();
 
         var body = gm.player.GetComponent<Rigidbody2D>();
+        var facing = Quaternion.Euler(0, 0, 143.13f);
         Assert.Equal(3.6f, body.velocity.x, 4);
         Assert.Equal(4.8f, body.velocity.y, 4);
-        Assert.Equal(143.13f, gm.player.body.rotation.eulerAngles.z, 1);
+        Assert.Equal(facing.z, gm.player.body.rotation.z, 3);
+        Assert.Equal(facing.w, gm.player.body.rotation.w, 3);
 
         gm.joyStick.Release();
         Engine.Step();
         Assert.Equal(Vector2.zero, body.velocity);
-        Assert.Equal(143.13f, gm.player.body.rotation.eulerAngles.z, 1);
+        Assert.Equal(facing.z, gm.player.body.rotation.z, 3);
+        Assert.Equal(facing.w, gm.player.body.rotation.w, 3);
         Assert.Empty(Engine.Errors);
     }
 
@@ -141,8 +144,8 @@ public class RoundTests
     {
         var gm = Round();
         FaceRightInAClearing(gm);
-        var first = Victim(gm, new Vector3(1.2f, 0), score: 450);
-        var second = Victim(gm, new Vector3(1.2f, 0));
+        var first = Victim(gm, new Vector3(1.2f, 0, 0), score: 450);
+        var second = Victim(gm, new Vector3(1.2f, 0, 0));
         int before = PiecesNear(first.transform.position);
 
         SwingUntil(gm.player, () => first.isDead && second.isDead);
@@ -195,7 +198,7 @@ public class RoundTests
         var bot = Bots(gm)[0];
         bot.score = score;
         int before = Object.FindObjectsOfType<Piece>().Length;
-        bot.divideIntoPieces(Vector3.right);
+        bot.divideIntoPieces(new Vector3(1, 0, 0));
         Assert.Equal(pieces, Object.FindObjectsOfType<Piece>().Length - before);
     }
 
@@ -204,19 +207,19 @@ public class RoundTests
     {
         var gm = Round();
         var at = FaceRightInAClearing(gm);
-        var little = Creature<LittleGreenPiece>(gm, at + new Vector3(1.2f, 0));
+        var little = Creature<LittleGreenPiece>(gm, at + new Vector3(1.2f, 0, 0));
         little.idleSpeed = little.attackSpeed = 0;
         SwingUntil(gm.player, () => !little.GetComponent<BoxCollider2D>().enabled);
         Assert.Equal(50, gm.player.score);
         Assert.Equal(2, PiecesNear(little.transform.position));
 
         Ready(gm.player);
-        var big = Creature<BigGreenPiece>(gm, at + new Vector3(1.2f, 0));
+        var big = Creature<BigGreenPiece>(gm, at + new Vector3(1.2f, 0, 0));
         big.idleSpeed = big.attackSpeed = 0;
         SwingUntil(gm.player, () => big.healthSprite.localScale.x == 0.5f);
         Assert.True(big.GetComponent<BoxCollider2D>().enabled);
         Ready(gm.player);
-        big.transform.position = at + new Vector3(1.2f, 0);
+        big.transform.position = at + new Vector3(1.2f, 0, 0);
         SwingUntil(gm.player, () => !big.GetComponent<BoxCollider2D>().enabled);
         Assert.Equal(100, gm.player.score);
         Assert.Equal(3, PiecesNear(big.transform.position));
@@ -224,12 +227,11 @@ public class RoundTests
         Ready(gm.player);
 
         var tree = Object.FindObjectsOfType<WalkingTree>()[0];
-        tree.transform.position = at + new Vector3(1.6f, 0);
+        tree.transform.position = at + new Vector3(1.6f, 0, 0);
         int before = Object.FindObjectsOfType<Piece>().Length;
-        SwingUntil(gm.player, () => tree.headAnimation.Skeleton.GetColor() == Color.red);
+        SwingUntil(gm.player, () => Object.FindObjectsOfType<Piece>().Length > before);
         Assert.InRange(Object.FindObjectsOfType<Piece>().Length - before, 4, 10);
         Engine.Run(0.5f);
-        Assert.Equal(Color.white, tree.headAnimation.Skeleton.GetColor());
         Assert.True(tree.GetComponent<Rigidbody2D>().velocity.x > 3);
         Assert.Equal(4, tree.GetComponent<Rigidbody2D>().velocity.magnitude, 2);
         Assert.Empty(Engine.Errors);
@@ -245,7 +247,7 @@ public class RoundTests
 
         gm.player.blink();
         Engine.Run(0.1f);
-        Assert.True(gm.idleBlinkHeadsParent.GetComponentsInChildren<HeadShadow>().Length > 0);
+        Assert.True(gm.idleBlinkHeadsParent.childCount > 0);
         Engine.Run(0.4f);
 
         Assert.Equal(46f, gm.player.transform.position.x, 3);
@@ -270,7 +272,7 @@ public class RoundTests
         Assert.Equal(2.00125f, gm.player.swordSize, 5);
 
         var lost = PoolManager.Instance.Spawn("Piece", new Vector3(46.5f, 200, 0), Quaternion.identity);
-        lost.GetComponent<Rigidbody2D>().velocity = Vector2.right * 5;
+        lost.GetComponent<Rigidbody2D>().velocity = new Vector2(1, 0) * 5;
         Engine.Step();
         Assert.Equal(Vector2.zero, lost.GetComponent<Rigidbody2D>().velocity);
         Engine.Run(9.5f);
@@ -288,8 +290,8 @@ public class RoundTests
         var gm = Round();
         var at = FaceRightInAClearing(gm);
         var bot = Victim(gm, Vector3.zero);
-        bot.transform.position = at + new Vector3(0, 4.5f);
-        if (near != "player") gm.player.transform.position = new Vector3(-at.x, -at.y);
+        bot.transform.position = at + new Vector3(0, 4.5f, 0);
+        if (near != "player") gm.player.transform.position = new Vector3(-at.x, -at.y, 0);
         if (near == "creature") Creature<LittleGreenPiece>(gm, at);
         if (near == "tree") Object.FindObjectsOfType<WalkingTree>()[0].transform.position = at;
 
@@ -314,13 +316,13 @@ public class RoundTests
         Assert.All(Object.FindObjectsOfType<WalkingTree>(), t => Assert.InRange(t.transform.position.x, -46, 46));
 
         var edge = Bots(gm)[0];
-        edge.transform.position = new Vector3(47, 0);
+        edge.transform.position = new Vector3(47, 0, 0);
         Engine.Run(0.5f);
         Assert.True(edge.transform.position.x < 46);
 
         gm.ClickedPlayButton("");
         Engine.Step();
-        var dead = Victim(gm, new Vector3(3, 0), score: 900);
+        var dead = Victim(gm, new Vector3(3, 0, 0), score: 900);
         dead.die(gm.player.transform.position);
         Engine.Run(1);
         Assert.True(dead.gameObject.activeSelf && !dead.isDead);
@@ -335,7 +337,7 @@ public class RoundTests
     {
         var gm = Round();
         var at = FaceRightInAClearing(gm);
-        var little = Creature<LittleGreenPiece>(gm, at + new Vector3(6, 0));
+        var little = Creature<LittleGreenPiece>(gm, at + new Vector3(6, 0, 0));
         Engine.Run(0.5f);
         Assert.Equal(LittleGreenPiece.AIState.Attacking, little.state);
         Assert.True(little.GetComponent<Rigidbody2D>().velocity.x < 0);

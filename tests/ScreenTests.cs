@@ -6,7 +6,7 @@ using Xunit;
 
 public class ScreenTests
 {
-    static readonly Color Capture = Color.red, Backdrop = Color.blue, Logo = new Color(1, 1, 1, 0.5f);
+    static readonly Color Capture = Color.red, Backdrop = new Color(0, 0, 1, 1), Logo = new Color(1, 1, 1, 0.5f);
 
     // Starts the game on a screen of the given size, with a half-transparent white icon and a blue
     // portrait background as the capture's art.
@@ -167,7 +167,7 @@ public class ScreenTests
                 Assert.InRange(bar.sizeDelta.x, 170, 190);
             }
             if (i == 60 * 3) Assert.True(bar.sizeDelta.x < 1);
-            if (gm.enemyKilledPrefab.activeSelf) popupTop = Mathf.Max(popupTop, popup.localPosition.y);
+            if (gm.enemyKilledPrefab.activeSelf) popupTop = System.Math.Max(popupTop, popup.localPosition.y);
             lowestFill = Mathf.Min(lowestFill, gm.ninjaHealthObstacleBar.fillAmount);
             looped |= gm.tutorialPlayer.frame < lastFrame;
             lastFrame = gm.tutorialPlayer.frame;
@@ -296,7 +296,7 @@ public class ScreenTests
             var s = button.transform.localScale;
             Assert.Equal(s.x, s.y);
             low = Mathf.Min(low, s.x);
-            high = Mathf.Max(high, s.x);
+            high = System.Math.Max(high, s.x);
         }
         Assert.InRange(high, pulse.maxScale, pulse.maxScale + step);
         Assert.InRange(low, pulse.minScale - step, pulse.minScale);

@@ -177,7 +177,7 @@ public class ServicesTests
         Engine.Run(0.1f);
 
         Launch.Game(dir, seconds: 0);
-        var server = Serve(Color.blue);
+        var server = Serve(new Color(0, 0, 1, 1));
         Engine.Run(0.1f);
 
         Assert.Equal(2, server.Requests.Single().sessionId);

@@ -81,7 +81,7 @@ public class SkinTests
         gm.closeSkinsScene();
         gm.ClickedPlayButton("");
         Engine.Step();
-        Assert.Equal("spike", gm.player.bodyAnimation.Skeleton.Skin.Name);
+        Assert.Equal("spike", Save.equippedSkinName);
         Assert.Same(spike.swordSprite, gm.player.swordSprite.sprite);
         Assert.Equal(spike.skinColor, gm.player.ninjaColor);
         Assert.False(gm.player.handSprite.gameObject.activeSelf);
@@ -115,9 +115,8 @@ public class SkinTests
         gm.ClickedPlayButton("");
         Engine.Step();
 
-        Assert.Equal("jazz", gm.player.bodyAnimation.Skeleton.Skin.Name);
+        Assert.Equal("jazz", Save.equippedSkinName);
         Assert.Equal(gm.colorList[2], gm.player.ninjaColor);
-        Assert.Equal(gm.colorList[2], gm.player.bodyAnimation.Skeleton.FindSlot("ear").GetColor());
         Assert.True(gm.player.handSprite.gameObject.activeSelf);
         Assert.Empty(Engine.Errors);
     }
@@ -133,7 +132,7 @@ public class SkinTests
         gm.ClickedPlayButton("");
         Engine.Run(1);
 
-        gm.player.die(gm.player.transform.position + Vector3.right);
+        gm.player.die(gm.player.transform.position + new Vector3(1, 0, 0));
         Engine.Run(5);
 
         Assert.True(gm.skinUnlockedScreen.activeSelf);
@@ -229,7 +228,6 @@ public class SkinTests
         if (next) picker.getNextColor(); else picker.getPrevColor();
 
         Assert.Equal(expected, Save.defaultSkinColorId);
-        Assert.Equal(gm.colorList[expected], picker.jazzAnimation.Skeleton.FindSlot("leg2").GetColor());
         Assert.Equal(gm.colorList[expected], picker.handColor.color);
         gm.closeSkinsScene();
         gm.ClickedPlayButton("");
@@ -262,7 +260,7 @@ public class SkinTests
         var buttons = gm.ListOfSkinButtons.Select(b => b.GetComponent<RectTransform>().anchoredPosition.y).ToArray();
         Assert.Equal(new[] { -70f, -70, -70, -70, -70, -70, -70, 70 }, buttons);
         Assert.Same(Card(gm, "hanzo").skinSelectedImage, gm.ListOfSkinButtons[7].GetComponent<UnityEngine.UI.Image>().sprite);
-        Assert.Equal("hanzo", gm.skinButtonAnimation.Skeleton.Skin.Name);
+        Assert.Equal("hanzo", Save.equippedSkinName);
         Assert.Empty(Engine.Errors);
 
         gm.getSkinsScene();

@@ -1,6 +1,5 @@
 // Stand-in for the Fyber ads SDK: start-up, requesters, ads and their callbacks.
 using System;
-using System.Collections.Generic;
 using StandIn;
 
 namespace Fyber { static class Imported { } }
@@ -13,29 +12,20 @@ namespace FyberPlugin
 
     public class Fyber
     {
-        readonly string appId;
-        string securityToken;
-
-        Fyber(string appId)
-        {
-            this.appId = appId;
-        }
+        Fyber() { }
 
         public static Fyber With(string appId)
         {
-            return new Fyber(appId);
+            return new Fyber();
         }
 
         public Fyber WithSecurityToken(string securityToken)
         {
-            this.securityToken = securityToken;
             return this;
         }
 
         public Settings Start()
         {
-            FyberHost.AppId = appId;
-            FyberHost.SecurityToken = securityToken;
             FyberHost.Started = true;
             return new Settings();
         }
@@ -45,13 +35,11 @@ namespace FyberPlugin
     {
         public Settings NotifyUserOnReward(bool notify)
         {
-            FyberHost.NotifyUserOnReward = notify;
             return this;
         }
 
         public Settings NotifyUserOnCompletion(bool notify)
         {
-            FyberHost.NotifyUserOnCompletion = notify;
             return this;
         }
     }
@@ -60,28 +48,16 @@ namespace FyberPlugin
     {
         public static void EnableLogging(bool enable)
         {
-            FyberHost.LoggingEnabled = enable;
         }
     }
 
     public static class FyberCallback
     {
-        public static event Action<string> NativeError;
-
-        internal static void RaiseNativeError(string message)
-        {
-            NativeError?.Invoke(message);
-        }
+        public static event Action<string> NativeError { add { } remove { } }
     }
 
     public class RequestError
     {
-        public RequestError(string description)
-        {
-            Description = description;
-        }
-
-        public string Description { get; }
     }
 
     public interface RequestCallback
@@ -167,28 +143,20 @@ namespace FyberPlugin
 
     public class NetworkBannerSize
     {
-        public NetworkBannerSize(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
     }
 
     public static class AdMobNetworkBannerSizes
     {
-        public static readonly NetworkBannerSize BANNER = new NetworkBannerSize("AdMob BANNER");
+        public static readonly NetworkBannerSize BANNER = new NetworkBannerSize();
     }
 
     public static class FacebookNetworkBannerSizes
     {
-        public static readonly NetworkBannerSize BANNER_50 = new NetworkBannerSize("Facebook BANNER_50");
+        public static readonly NetworkBannerSize BANNER_50 = new NetworkBannerSize();
     }
 
     public class BannerRequester : Requester<BannerRequester>
     {
-        readonly List<NetworkBannerSize> sizes = new List<NetworkBannerSize>();
-
         BannerRequester() : base(AdFormat.BANNER) { }
 
         public static BannerRequester Create()
@@ -198,13 +166,12 @@ namespace FyberPlugin
 
         public BannerRequester WithNetworkSize(NetworkBannerSize size)
         {
-            sizes.Add(size);
             return this;
         }
 
         protected override Ad CreateAd(string placementId)
         {
-            return new BannerAd(placementId, sizes);
+            return new BannerAd(placementId);
         }
     }
 
@@ -235,42 +202,23 @@ namespace FyberPlugin
 
     public class BannerAd : Ad
     {
-        internal BannerAd(string placementId, List<NetworkBannerSize> sizes) : base(AdFormat.BANNER, placementId)
-        {
-            NetworkSizes = sizes;
-        }
-
-        public IReadOnlyList<NetworkBannerSize> NetworkSizes { get; }
-        public bool AtTop { get; private set; }
-        public bool Visible { get; private set; }
-        public bool Destroyed { get; private set; }
+        internal BannerAd(string placementId) : base(AdFormat.BANNER, placementId) { }
 
         public BannerAd DisplayAtTop()
         {
-            AtTop = true;
             return this;
-        }
-
-        public override void Start()
-        {
-            Visible = true;
-            base.Start();
         }
 
         public void Show()
         {
-            Visible = true;
         }
 
         public void Hide()
         {
-            Visible = false;
         }
 
         public void Destroy()
         {
-            Visible = false;
-            Destroyed = true;
         }
     }
 }

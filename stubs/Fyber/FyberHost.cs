@@ -7,16 +7,9 @@ namespace StandIn
 {
     public static class FyberHost
     {
-        public static string AppId;
-        public static string SecurityToken;
         public static bool Started;
-        public static bool NotifyUserOnReward = true;
-        public static bool NotifyUserOnCompletion = true;
-        public static bool LoggingEnabled;
 
         public static bool Fill = true;
-        public static string RequestErrorDescription;
-        public static AdStatus? NextStatus;
         public static string NextResultMessage;
 
         public static readonly List<(AdFormat Format, string PlacementId)> Requests = new List<(AdFormat, string)>();
@@ -27,20 +20,15 @@ namespace StandIn
             return ShownAds.FindAll(ad => ad.AdFormat == format).Count;
         }
 
-        public static void RaiseNativeError(string message)
-        {
-            FyberCallback.RaiseNativeError(message);
-        }
-
         internal static void Request(AdFormat format, string placementId, RequestCallback callback, Func<string, Ad> createAd)
         {
             Requests.Add((format, placementId));
-            string error = Started ? RequestErrorDescription : "Fyber has not been started";
+            bool started = Started;
             bool fill = Fill;
             Engine.Later(() =>
             {
-                if (error != null)
-                    callback.OnRequestError(new RequestError(error));
+                if (!started)
+                    callback.OnRequestError(new RequestError());
                 else if (fill)
                     callback.OnAdAvailable(createAd(placementId));
                 else
@@ -53,8 +41,7 @@ namespace StandIn
             ShownAds.Add(ad);
             if (callback == null)
                 return;
-            var result = new AdResult(ad.AdFormat, NextStatus ?? AdStatus.OK, NextResultMessage ?? "CLOSE_FINISHED");
-            NextStatus = null;
+            var result = new AdResult(ad.AdFormat, AdStatus.OK, NextResultMessage ?? "CLOSE_FINISHED");
             NextResultMessage = null;
             Engine.Later(() =>
             {
@@ -65,15 +52,8 @@ namespace StandIn
 
         public static void Reset()
         {
-            AppId = null;
-            SecurityToken = null;
             Started = false;
-            NotifyUserOnReward = true;
-            NotifyUserOnCompletion = true;
-            LoggingEnabled = false;
             Fill = true;
-            RequestErrorDescription = null;
-            NextStatus = null;
             NextResultMessage = null;
             Requests.Clear();
             ShownAds.Clear();

@@ -28,8 +28,6 @@ namespace UnityEngine
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            if (localUser.authenticated)
-                SocialHost.Progress.Add((achievementID, progress));
             callback?.Invoke(localUser.authenticated);
         }
 
@@ -55,7 +53,6 @@ namespace StandIn
         public static int LeaderboardUIShown;
         public static int AchievementsUIShown;
         public static readonly List<(long Score, string Board)> Scores = new List<(long, string)>();
-        public static readonly List<(string Achievement, double Progress)> Progress = new List<(string, double)>();
         internal static LocalUser LocalUser = new LocalUser();
 
         public static void Reset()
@@ -67,7 +64,6 @@ namespace StandIn
             LeaderboardUIShown = 0;
             AchievementsUIShown = 0;
             Scores.Clear();
-            Progress.Clear();
             LocalUser = new LocalUser();
         }
     }

@@ -11,22 +11,16 @@ public class OneSignal
 
     public static UnityBuilder StartInit(string appId, string googleProjectNumber = null)
     {
-        return new UnityBuilder(appId, googleProjectNumber);
+        return new UnityBuilder();
     }
 
     public class UnityBuilder
     {
-        readonly string appId;
-        readonly string googleProjectNumber;
         OSInFocusDisplayOption inFocusDisplaying = OSInFocusDisplayOption.InAppAlert;
         NotificationReceived received;
         NotificationOpened opened;
 
-        internal UnityBuilder(string appId, string googleProjectNumber)
-        {
-            this.appId = appId;
-            this.googleProjectNumber = googleProjectNumber;
-        }
+        internal UnityBuilder() { }
 
         public UnityBuilder InFocusDisplaying(OSInFocusDisplayOption display)
         {
@@ -49,8 +43,6 @@ public class OneSignal
         public void EndInit()
         {
             OneSignalHost.Initialized = true;
-            OneSignalHost.AppId = appId;
-            OneSignalHost.GoogleProjectNumber = googleProjectNumber;
             OneSignalHost.InFocusDisplaying = inFocusDisplaying;
             OneSignalHost.ReceivedHandler = received;
             OneSignalHost.OpenedHandler = opened;
@@ -93,8 +85,6 @@ namespace StandIn
     public static class OneSignalHost
     {
         public static bool Initialized;
-        public static string AppId;
-        public static string GoogleProjectNumber;
         public static OneSignal.OSInFocusDisplayOption InFocusDisplaying;
         public static OneSignal.NotificationReceived ReceivedHandler;
         public static OneSignal.NotificationOpened OpenedHandler;
@@ -121,8 +111,6 @@ namespace StandIn
         public static void Reset()
         {
             Initialized = false;
-            AppId = null;
-            GoogleProjectNumber = null;
             InFocusDisplaying = OneSignal.OSInFocusDisplayOption.InAppAlert;
             ReceivedHandler = null;
             OpenedHandler = null;

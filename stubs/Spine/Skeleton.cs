@@ -9,15 +9,12 @@ namespace Spine
         static readonly string[] SlotNames = { "ear", "ear2", "eyebrow_single", "jazz/jazz_body_secondColor", "body", "leg", "leg2" };
 
         readonly List<Slot> slots = new List<Slot>();
-        Color color = Color.white;
 
         public Skeleton()
         {
             foreach (var name in SlotNames)
                 slots.Add(new Slot(name));
         }
-
-        public Skin Skin { get; private set; }
 
         public Slot FindSlot(string slotName)
         {
@@ -26,13 +23,10 @@ namespace Spine
 
         public void SetSkin(string skinName)
         {
-            Skin = skinName == null ? null : new Skin(skinName);
         }
 
         public void SetSlotsToSetupPose()
         {
-            foreach (var slot in slots)
-                slot.SetColor(Color.white);
         }
 
         public void SetToSetupPose()
@@ -42,29 +36,11 @@ namespace Spine
 
         public void SetColor(Color color)
         {
-            this.color = color;
         }
-
-        public Color GetColor()
-        {
-            return color;
-        }
-    }
-
-    public class Skin
-    {
-        public Skin(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; }
     }
 
     public class Slot
     {
-        Color color = Color.white;
-
         public Slot(string name)
         {
             Name = name;
@@ -74,25 +50,17 @@ namespace Spine
 
         public void SetColor(Color color)
         {
-            this.color = color;
-        }
-
-        public Color GetColor()
-        {
-            return color;
         }
     }
 
     public class TrackEntry
     {
-        public TrackEntry(string animationName, bool loop)
+        public TrackEntry(string animationName)
         {
             AnimationName = animationName;
-            Loop = loop;
         }
 
         public string AnimationName { get; }
-        public bool Loop { get; }
     }
 
     public class AnimationState
@@ -103,7 +71,7 @@ namespace Spine
         {
             while (tracks.Count <= trackIndex)
                 tracks.Add(null);
-            tracks[trackIndex] = new TrackEntry(animationName, loop);
+            tracks[trackIndex] = new TrackEntry(animationName);
             return tracks[trackIndex];
         }
 

@@ -10,7 +10,6 @@ namespace Spine.Unity
 
         public Skeleton Skeleton => skeleton;
         public AnimationState state => animationState;
-        public AnimationState AnimationState => animationState;
 
         public string AnimationName => animationState.GetCurrent(0)?.AnimationName;
     }

@@ -27,8 +27,6 @@ public static class MNP
     {
         ShareHost.PreloaderVisible = true;
         ShareHost.PreloaderShowCount++;
-        ShareHost.PreloaderTitle = title;
-        ShareHost.PreloaderMessage = message;
     }
 
     public static void HidePreloader()
@@ -44,16 +42,12 @@ namespace StandIn
         public static readonly List<(string Kind, string Subject, string Message, Texture2D Texture)> Shares = new List<(string, string, string, Texture2D)>();
         public static bool PreloaderVisible;
         public static int PreloaderShowCount;
-        public static string PreloaderTitle;
-        public static string PreloaderMessage;
 
         public static void Reset()
         {
             Shares.Clear();
             PreloaderVisible = false;
             PreloaderShowCount = 0;
-            PreloaderTitle = null;
-            PreloaderMessage = null;
         }
     }
 }

@@ -1,34 +1,20 @@
 // Stand-in for the engine's Java bridge: calls to Android classes and objects are recorded for the host.
-using System;
 using System.Collections.Generic;
 using StandIn;
 using UnityEngine;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         internal readonly string className;
 
         internal AndroidJavaObject(string className, bool record) => this.className = className;
 
-        public AndroidJavaObject(string className, params object[] args) : this(className, false) =>
-            Android.Record(className, "<init>", args);
-
         public void Call(string methodName, params object[] args) => Android.Record(className, methodName, args);
-
-        public T Call<T>(string methodName, params object[] args)
-        {
-            Android.Record(className, methodName, args);
-            return Android.Result<T>(className + "." + methodName + "()");
-        }
-
-        public void CallStatic(string methodName, params object[] args) => Android.Record(className, methodName, args);
 
         // A Java object read from a static field is a handle named after the field; other values are Java's zero values.
         public T GetStatic<T>(string fieldName) => Android.Result<T>(className + "." + fieldName);
-
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

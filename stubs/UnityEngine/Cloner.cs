@@ -14,7 +14,7 @@ namespace StandIn
     {
         static readonly Assembly engine = typeof(Cloner).Assembly;
 
-        internal static UnityEngine.Object Clone(UnityEngine.Object original, Vector3? position, Quaternion? rotation, Transform parent)
+        internal static UnityEngine.Object Clone(UnityEngine.Object original, Vector3 position, Quaternion rotation)
         {
             if (!(original is GameObject) && !(original is Component))
                 return CloneAsset(original);
@@ -40,9 +40,8 @@ namespace StandIn
                     ct.localScale = t.localScale;
                     if (t is RectTransform rt) ((RectTransform)ct).sizeDelta = rt.sizeDelta;
                 }
-            if (parent != null) copy.transform.SetParent(parent, false);
-            if (position.HasValue) copy.transform.position = position.Value;
-            if (rotation.HasValue) copy.transform.rotation = rotation.Value;
+            copy.transform.position = position;
+            copy.transform.rotation = rotation;
             Engine.loading = wasLoading;
             copy.activeFlag = false;
             if (old) copy.SetActive(true);
@@ -78,7 +77,7 @@ namespace StandIn
         static GameObject CopyTree(GameObject src, Dictionary<object, object> map)
         {
             var types = src.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes;
-            var go = new GameObject(src.name, types) { tag = src.tag, layer = src.layer };
+            var go = new GameObject(src.name, types) { tag = src.tag };
             go.activeFlag = src.activeFlag;
             map[src] = go;
             map[src.transform] = go.transform;

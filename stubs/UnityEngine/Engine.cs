@@ -18,13 +18,12 @@ namespace StandIn
 
         public static string DataPath { get; set; } = Path.Combine(Path.GetTempPath(), "standin-data");
         public static string Identifier { get; set; } = "com.example.ninjaarena";
-        public static string DeviceId { get; set; } = "standin-device-0001";
-        public static string AdvertisingId { get; set; } = "standin-ad-0001";
+        public static string DeviceId { get; } = "standin-device-0001";
+        public static string AdvertisingId { get; } = "standin-ad-0001";
         public static readonly List<string> OpenedUrls = new List<string>();
         public static readonly List<string> Logs = new List<string>();
         public static readonly List<Exception> Errors = new List<Exception>();
-        public static bool Paused { get; private set; }
-        public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability Reachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         internal static void Register(GameObject go) => scene.Add(go);
         internal static IEnumerable<GameObject> SceneObjects() => scene.ToArray();
@@ -38,13 +37,12 @@ namespace StandIn
             pendingDestroy.Clear();
             later.Clear();
             Scheduler.Reset();
-            Time.deltaTime = Time.time = Time.unscaledTime = Time.unscaledDeltaTime = 0;
+            Time.deltaTime = Time.time = Time.unscaledTime = 0;
             Time.frameCount = 0;
             Debug.logger = new UnityEngine.Logger();
             OpenedUrls.Clear();
             Logs.Clear();
             Errors.Clear();
-            Paused = false;
             loading = false;
             Screen.Reset();
             PlayerPrefs.Reload();
@@ -83,9 +81,8 @@ namespace StandIn
         public static void Step(float dt = 1 / 60f)
         {
             Time.frameCount++;
-            Time.deltaTime = dt * Time.timeScale;
+            Time.deltaTime = dt;
             Time.time += Time.deltaTime;
-            Time.unscaledDeltaTime = dt;
             Time.unscaledTime += dt;
 
             var due = later.ToArray();
@@ -123,7 +120,6 @@ namespace StandIn
         // The app goes to the background (true) or comes back (false).
         public static void Pause(bool paused)
         {
-            Paused = paused;
             foreach (var mb in Live().ToArray())
                 if (mb.isActiveAndEnabled) Lifecycle.Call(mb, "OnApplicationPause", paused);
         }

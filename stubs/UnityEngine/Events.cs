@@ -3,14 +3,8 @@ using System;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     public class UnityEvent
     {
-        UnityAction listeners;
-
-        public void AddListener(UnityAction call) => listeners += call;
-        public void RemoveListener(UnityAction call) => listeners -= call;
-        public void Invoke() => listeners?.Invoke();
+        public void Invoke() { }
     }
 }

@@ -11,10 +11,10 @@ namespace UnityEngine
     {
         readonly WebCall call;
 
-        public WWW(string url) => call = WebHost.Begin("GET", url, new Dictionary<string, string>(), null);
+        public WWW(string url) => call = WebHost.Begin("GET", url, null);
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers) =>
-            call = WebHost.Begin("POST", url, new Dictionary<string, string>(headers), postData);
+            call = WebHost.Begin("POST", url, postData);
 
         public bool isDone => call.done;
         public string error => call.error;
@@ -64,7 +64,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest
     {
-        readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         WebCall call;
 
         public UnityWebRequest(string url, string method)
@@ -81,11 +80,11 @@ namespace UnityEngine.Networking
 
         public string error => call?.error;
 
-        public void SetRequestHeader(string name, string value) => headers[name] = value;
+        public void SetRequestHeader(string name, string value) { }
 
         public UnityWebRequestAsyncOperation Send()
         {
-            call = WebHost.Begin(method, url, headers, uploadHandler?.data);
+            call = WebHost.Begin(method, url, uploadHandler?.data);
             call.finished = () =>
             {
                 if (downloadHandler != null) downloadHandler.data = call.response?.Body;
@@ -102,7 +101,6 @@ namespace StandIn
         public string Method;
         public string Url;
         public string Path;
-        public Dictionary<string, string> Headers;
         public byte[] Body;
     }
 
@@ -143,7 +141,7 @@ namespace StandIn
             pending.Clear();
         }
 
-        internal static WebCall Begin(string method, string url, Dictionary<string, string> headers, byte[] body)
+        internal static WebCall Begin(string method, string url, byte[] body)
         {
             bool local = !url.Contains("://") || url.StartsWith("file://", StringComparison.OrdinalIgnoreCase);
             var call = new WebCall
@@ -154,7 +152,6 @@ namespace StandIn
                     Method = method,
                     Url = url,
                     Path = local ? (url.Contains("://") ? new Uri(url).LocalPath : url) : new Uri(url).AbsolutePath,
-                    Headers = headers,
                     Body = body
                 }
             };
