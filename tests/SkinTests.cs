@@ -125,8 +125,6 @@ public class SkinTests
     public void GoalsReachedInARoundAreShownOneByOneOnTheUnlockScreen()
     {
         var gm = Launch.Game(seconds: 2);
-        gm.getSkinsScene();
-        gm.closeSkinsScene();
         SaveManager.Instance.AddTotalKillCount(1000);
         SaveManager.Instance.SetFiveKill(true);
         gm.ClickedPlayButton("");
