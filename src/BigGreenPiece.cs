@@ -160,7 +160,7 @@ public class BigGreenPiece : MonoBehaviour
     void MovementAI()
     {
         movementSpeed = idleSpeed;
-        movementDecisionTimer -= Time.deltaTime;
+        movementDecisionTimer -= 0.2f;
 
         if (movementDecisionTimer <= 0)
         {

@@ -136,7 +136,7 @@ public class Brain : MonoBehaviour
                     }
                     if (state == AIState.Idle && direction == Vector2.zero)
                     {
-                        movementDecisionTimer = 0;
+                        movementDecisionTimer = movementDecisionRate;
                         MovementAI();
                     }
                 }
@@ -327,7 +327,7 @@ public class Brain : MonoBehaviour
     /// </summary>
     public void MovementAI()
     {
-        movementDecisionTimer += Time.deltaTime;
+        movementDecisionTimer += 0.2f;
         if (movementDecisionTimer > movementDecisionRate)
         {
             getNewPosition(false);
@@ -383,28 +383,29 @@ public class Brain : MonoBehaviour
     void checkBoundries()
     {
         // X is checked before Y, so at a corner only the x axis is corrected this frame. direction
-        // is overwritten every frame the ninja is outside.
+        // and the target heading are overwritten every frame the ninja is outside, so it keeps
+        // heading inward once back inside.
         if (transform.position.x > GameManager.Instance.max_x_position)
         {
-            direction = left;
+            direction = newDirection = left;
             stateTimer = 1f;
             isOnEdge = true;
         }
         else if (transform.position.x < GameManager.Instance.min_x_position)
         {
-            direction = right;
+            direction = newDirection = right;
             stateTimer = 1f;
             isOnEdge = true;
         }
         else if (transform.position.y > GameManager.Instance.max_y_position)
         {
-            direction = down;
+            direction = newDirection = down;
             stateTimer = 1f;
             isOnEdge = true;
         }
         else if (transform.position.y < GameManager.Instance.min_y_position)
         {
-            direction = up;
+            direction = newDirection = up;
             stateTimer = 1f;
             isOnEdge = true;
         }

@@ -135,7 +135,7 @@ public class LittleGreenPiece : MonoBehaviour {
     private void MovementAI() {
         movementSpeed = idleSpeed;
 
-        movementDecisionTimer -= Time.deltaTime;
+        movementDecisionTimer -= 0.2f;
         if (movementDecisionTimer <= 0f) {
             movementDecisionTimer = Random.Range(0.5f, 2.5f);
             getRandomDirection();
@@ -240,11 +240,11 @@ public class LittleGreenPiece : MonoBehaviour {
 
     private IEnumerator idleAnim() {
         while (!isDead && gameObject.activeSelf) {
-            tempScale = transform.localScale;
+            tempScale = body.transform.localScale;
 
-            // tempScale starts from the root scale (one after reset) and is written to the body.
-            // Steps of 0.04 take x from 1 to about 1.2 in 5 steps while y falls to about 0.8, then
-            // back the other way to x 0.8 and y 1.2.
+            // tempScale starts from the body's scale and is written back to it. Steps of 0.04 take
+            // x from 1 to about 1.2 in 5 steps while y falls to about 0.8, then back the other way
+            // to x 0.8 and y 1.2, where the next cycle picks up.
             while (body.transform.localScale.x < 1.2f) {
                 if (isDead)
                     break;

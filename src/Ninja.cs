@@ -70,6 +70,7 @@ public class Ninja : MonoBehaviour
     float bonusTextLoopCount;
     Color tempGlowColor;
     float multiKillLoopCount;
+    Coroutine swingRoutine, multiKillRoutine, bonusScoreTextRoutine, glowSwordRoutine;
     float speedFactor;
     Vector3 tempPosition;
     int index;
@@ -726,7 +727,10 @@ public class Ninja : MonoBehaviour
             // until stopSwingSword.
             rgbd.isKinematic = true;
             rgbd.velocity = Vector2.zero;
-            StartCoroutine(swingSwordAnim());
+            // A swing cancelled by a dash may still be running; it must not end this one.
+            if (swingRoutine != null)
+                StopCoroutine(swingRoutine);
+            swingRoutine = StartCoroutine(swingSwordAnim());
         }
     }
     IEnumerator swingSwordAnim()
@@ -848,7 +852,7 @@ public class Ninja : MonoBehaviour
             multiKillText.text = GameManager.Instance.nineKillText;
             multiKillText.text = "九杀";
         }
-        else if (tempKillCount == 10)
+        else if (tempKillCount >= 10)
         {
             SaveManager.Instance.SetTenKill(true);
             multiKillText.text = GameManager.Instance.tenKillText;
@@ -1157,15 +1161,17 @@ public class Ninja : MonoBehaviour
             multiKillTimer = GameManager.Instance.initialMultiKillTimer;
             // tempKillGainedScore is cleared only when a swing starts, so it sums every kill in
             // one swing. Two size-4 kills in a swing give 2*50 = 100 for the first. The second
-            // gives 4*50 + 1*20 = 220, because the streak adds 20 per kill after the first.
+            // gives 4*50 + 1*20 = 220, because the streak adds 20 per kill after the first, up to
+            // 200 from the eleventh kill on, as the bonus text shows.
             tempKillGainedScore += enemySize * 0.5f;
-            score += (int)(tempKillGainedScore * 50 + (tempKillCount - 1) * 20);
+            score += (int)(tempKillGainedScore * 50 + Mathf.Min(tempKillCount - 1, 10) * 20);
             if (pController != null)
             {
                 if (tempKillCount > 1)
                 {
-                    StopCoroutine(multiKillAnim());
-                    StartCoroutine(multiKillAnim());
+                    if (multiKillRoutine != null)
+                        StopCoroutine(multiKillRoutine);
+                    multiKillRoutine = StartCoroutine(multiKillAnim());
                 }
                 if (tempKillCount > 10)
                 {
@@ -1176,11 +1182,13 @@ public class Ninja : MonoBehaviour
                     bonusScoreText.text = "+" + (int)(tempKillGainedScore * 50 + (tempKillCount - 1) * 20);
                 }
 
-                StopCoroutine(bonusScoreTextAnim());
-                StartCoroutine(bonusScoreTextAnim());
+                if (bonusScoreTextRoutine != null)
+                    StopCoroutine(bonusScoreTextRoutine);
+                bonusScoreTextRoutine = StartCoroutine(bonusScoreTextAnim());
             }
-            StopCoroutine(glowSwordAnim());
-            StartCoroutine(glowSwordAnim());
+            if (glowSwordRoutine != null)
+                StopCoroutine(glowSwordRoutine);
+            glowSwordRoutine = StartCoroutine(glowSwordAnim());
         }
         else
         {
@@ -1222,7 +1230,7 @@ public class Ninja : MonoBehaviour
         swordGlowSprite.size = tempScale;
 
         tempScale2 = swordCollider.offset;
-        tempScale2.y = (swordSize + GameManager.Instance.swordColliderOffset / 2) / 2;
+        tempScale2.y = (swordSize + GameManager.Instance.swordColliderOffset) / 2;
         swordCollider.offset = tempScale2;
 
         tempScale2 = swordCollider.size;
@@ -1253,7 +1261,8 @@ public class Ninja : MonoBehaviour
             rgbd.velocity = Vector2.zero;
             bodyCollider.enabled = false;
             bodyCollider.gameObject.SetActive(false);
-            StopCoroutine(multiKillAnim());
+            if (multiKillRoutine != null)
+                StopCoroutine(multiKillRoutine);
 
             tempPos = GameManager.Instance.multiKill.GetComponent<RectTransform>().anchoredPosition;
             tempPos.y = 120;
@@ -1279,7 +1288,8 @@ public class Ninja : MonoBehaviour
 
         if (pController != null)
         {
-            StopCoroutine(multiKillAnim());
+            if (multiKillRoutine != null)
+                StopCoroutine(multiKillRoutine);
 
             tempPos = GameManager.Instance.multiKill.GetComponent<RectTransform>().anchoredPosition;
             tempPos.y = 120;

@@ -35,6 +35,7 @@ public class WalkingTree : MonoBehaviour {
     float degree;
 
     Vector3 dragPositionVector;
+    Coroutine damageColorRoutine;
 
     private void Awake()
     {
@@ -136,7 +137,8 @@ public class WalkingTree : MonoBehaviour {
 
     public void TakeDamage(Vector3 divideDirection)
     {
-        StopCoroutine(setDamageColor());
+        if (damageColorRoutine != null)
+            StopCoroutine(damageColorRoutine);
 
         // The integer range excludes its upper bound, so there are 4 to 10 pieces.
         numberOfPieces = Random.Range(4, 11);
@@ -171,7 +173,7 @@ public class WalkingTree : MonoBehaviour {
         // Resetting the decision timer too keeps a random heading from cutting the flee short.
         movementDecisionTimer = speedChangeCooldown;
 
-        StartCoroutine(setDamageColor());
+        damageColorRoutine = StartCoroutine(setDamageColor());
 
     }
 

@@ -156,6 +156,11 @@ public class RoundTests
         Assert.Equal(2, gm.playerKillCount);
         Assert.Equal("双杀 +40", gm.multiKill.transform.GetChild(1).GetComponent<Text>().text);
         Assert.True(SaveManager.Instance.state.hasTwoKill);
+        // The second kill restarts the bonus text's rise, so one copy lifts it 0.04 a frame.
+        var bonus = gm.player.bonusScoreText.transform;
+        float y = bonus.localPosition.y;
+        for (int i = 0; i < 5; i++) Engine.Step();
+        Assert.Equal(y + 0.2f, bonus.localPosition.y, 3);
         Engine.Run(1.5f);
         Assert.Equal(2.2f, gm.player.swordSize, 3);
         Assert.Empty(Engine.Errors);
@@ -228,7 +233,8 @@ public class RoundTests
         int before = Object.FindObjectsOfType<Piece>().Length;
         SwingUntil(gm.player, () => Object.FindObjectsOfType<Piece>().Length > before);
         Assert.InRange(Object.FindObjectsOfType<Piece>().Length - before, 4, 10);
-        Engine.Run(0.5f);
+        // A tree already walking away from the hit needs about a second to turn round.
+        Engine.Run(1);
         Assert.True(tree.GetComponent<Rigidbody2D>().velocity.x > 3);
         Assert.Equal(4, tree.GetComponent<Rigidbody2D>().velocity.magnitude, 2);
         Assert.Empty(Engine.Errors);
@@ -254,6 +260,23 @@ public class RoundTests
         Assert.Equal(1 / 3f, gm.playerController.blinkCooldownImage.fillAmount, 1);
         Engine.Run(2.1f);
         Assert.True(gm.player.canBlink);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ASwingAfterADashRunsItsWholeCourse()
+    {
+        var gm = Round();
+        foreach (var bot in Bots(gm)) PoolManager.Instance.Despawn(bot.gameObject);
+        FaceRightInAClearing(gm);
+        gm.player.swingSword();
+        Engine.Run(0.1f);
+        gm.player.blink();
+        for (int i = 0; i < 60 && gm.player.isBlinking; i++) Engine.Step();
+
+        gm.player.swingSword();
+        Engine.Run(0.4f);
+        Assert.True(gm.player.isSwingingSword && gm.player.swordCollider.enabled);
         Assert.Empty(Engine.Errors);
     }
 
@@ -325,8 +348,48 @@ public class RoundTests
         Assert.True(dead.gameObject.activeSelf && !dead.isDead);
         var gap = dead.transform.position - gm.player.transform.position;
         Assert.True(Mathf.Abs(gap.x) >= 15 || Mathf.Abs(gap.y) >= 15);
-        Assert.Equal(27, Bots(gm).Count);
+        // Bots killed by other bots meanwhile are still in play while they fade.
+        Assert.Equal(27, gm.ninjas.Count(n => n != gm.player && n.gameObject.activeSelf));
         Assert.Empty(Engine.Errors);
+    }
+
+    // A bot alone at the border, heading out when it crosses, with a fresh decision timer.
+    [Fact]
+    public void ABotPastTheBorderKeepsHeadingInside()
+    {
+        var gm = Launch.Game();
+        var bot = Bots(gm).First(b => !b.isSwingingSword && !b.isBlinking);
+        bot.canSwingSword = bot.canBlink = false;
+        foreach (var other in Bots(gm).Where(b => b != bot)) PoolManager.Instance.Despawn(other.gameObject);
+        foreach (var creature in gm.greenPieces) PoolManager.Instance.Despawn(creature);
+        foreach (var tree in Object.FindObjectsOfType<WalkingTree>()) tree.transform.position = new Vector3(-40, 0, 0);
+        var brain = bot.GetComponent<Brain>();
+        brain.enabled = false;
+        brain.enabled = true;
+        bot.transform.position = new Vector3(47, 0, 0);
+        brain.newDirection = new Vector2(0.6f, 0.8f);
+
+        Engine.Run(1);
+
+        Assert.True(bot.transform.position.x < 43);
+    }
+
+    [Fact]
+    public void AnIdleBlobPicksANewHeadingWithinTheDecisionTime()
+    {
+        var gm = Launch.Game();
+        foreach (var bot in Bots(gm)) PoolManager.Instance.Despawn(bot.gameObject);
+        var blob = Creature<BigGreenPiece>(gm, Vector3.zero);
+        PoolManager.Instance.Despawn(blob.gameObject);
+        PoolManager.Instance.Spawn("BigGreenPiece", Vector3.zero, Quaternion.identity).transform.position = Vector3.zero;
+        var body = blob.GetComponent<Rigidbody2D>();
+        Engine.Run(0.5f);
+        var heading = body.velocity.normalized;
+
+        // Headings last 0.5 to 2.5 s, counted in decisions 0.2 s apart.
+        int frames = 0;
+        while (frames < 190 && Vector2.Distance(body.velocity.normalized, heading) < 0.01f) { Engine.Step(); frames++; }
+        Assert.InRange(frames, 20, 189);
     }
 
     [Fact]
