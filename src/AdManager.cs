@@ -341,12 +341,8 @@ public class AdManager : MonoBehaviour
 
             if (bannerAdRequestCallback.canShow)
             {
+                // ShowBannerAd raises OnBannerShow.
                 ShowBannerAd();
-
-                if(OnBannerShow != null)
-                {
-                    OnBannerShow.Invoke();
-                }
             }
             else
             {
@@ -369,6 +365,12 @@ public class AdManager : MonoBehaviour
         if (result != AdRequestResult.FILLED)
         {
             RemoveRewardedAd();
+        }
+        else if (requestRewardedAdRoutine == null)
+        {
+            // The round's end stopped the request loop before this fill came, so the loop won't
+            // start the ad's timeout.
+            waitUntilRewardedAdTimeOut = StartCoroutine(WaitUntilRewardedAdTimeOut());
         }
     }
 

@@ -88,8 +88,9 @@ public class CrossPromotionHandler : MonoBehaviour
         headers["Content-Type"] = "application/json";
         RuntimePlatform p = Application.platform;
         runtimePlatform = p.ToString();
-        runtimePlatform = RuntimePlatform.Android.ToString();
-        UnityEngine.Application.RequestAdvertisingIdentifierAsync(HandleAdvertisingIdentifierCallback);
+        // Where the identifier can't be asked for, no callback comes: the requests go without it.
+        if (!UnityEngine.Application.RequestAdvertisingIdentifierAsync(HandleAdvertisingIdentifierCallback))
+            advertisingId = string.Empty;
     }
 
     void HandleAdvertisingIdentifierCallback(string advertisingID, bool trackingEnabled, string errorMsg) {
@@ -128,7 +129,7 @@ public class CrossPromotionHandler : MonoBehaviour
         string dataJSON = "{\"data\":\"" + Security.EncryptStringAES(data) + "\"}";
 
         byte[] send_data = System.Text.Encoding.UTF8.GetBytes(dataJSON);
-        var request = new UnityWebRequest(crossPromotionURL + "/api/ads", "POST");
+        using var request = new UnityWebRequest(crossPromotionURL + "/api/ads", "POST");
         request.uploadHandler = (UploadHandler)new UploadHandlerRaw(send_data);
         request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json");
@@ -190,7 +191,9 @@ public class CrossPromotionHandler : MonoBehaviour
             yield break;
         }
 
-        WWW www = new WWW(url);
+        // The placeholder is only needed for a cached image.
+        Destroy(texture);
+        using WWW www = new WWW(url);
 
         yield return www;
 
@@ -217,7 +220,7 @@ public class CrossPromotionHandler : MonoBehaviour
 
         byte[] send_data = System.Text.Encoding.UTF8.GetBytes(dataJSON);
 
-        WWW www = new WWW(crossPromotionURL + "/api/action", send_data, headers);
+        using WWW www = new WWW(crossPromotionURL + "/api/action", send_data, headers);
         float currentTime = 0;
         bool timedOut = false;
         while (!www.isDone)

@@ -133,7 +133,9 @@ public class ServicesTests
         CrossPromotionResult shown = null;
         CrossPromotionHandler.CrossPromotionEvent show = r => shown = r;
         CrossPromotionHandler.OnCrossPromotionSuccess += show;
+        Engine.Platform = RuntimePlatform.IPhonePlayer;
         Launch.Game(Launch.NewSaveFolder(), seconds: 0);
+        Engine.Platform = RuntimePlatform.Android;
         var server = Serve(Color.red);
         Engine.Run(0.1f);
         CrossPromotionHandler.OnCrossPromotionSuccess -= show;
@@ -141,7 +143,7 @@ public class ServicesTests
         Assert.Equal(("Tower Tumble", "market://details?id=com.example.towertumble", "com.example.towertumble", Color.red),
             (shown.appName, shown.appUrl, shown.appBundleId, shown.texture.GetPixel(1, 1)));
         var request = server.Requests.Single();
-        Assert.Equal(("standin-device-0001", "standin-ad-0001", "Android", "com.example.ninjaarena", 1),
+        Assert.Equal(("standin-device-0001", "standin-ad-0001", "IPhonePlayer", "com.example.ninjaarena", 1),
             (request.udid, request.advertisingID, request.os, request.bundleId, request.sessionId));
         Assert.Equal(1, server.ImageDownloads);
 

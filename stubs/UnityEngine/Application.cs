@@ -8,7 +8,7 @@ using StandIn;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { Android }
+    public enum RuntimePlatform { Android, IPhonePlayer }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
@@ -20,7 +20,7 @@ namespace UnityEngine
 
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string identifier => Engine.Identifier;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static RuntimePlatform platform => Engine.Platform;
         public static NetworkReachability internetReachability => Engine.Reachability;
 
         public static void OpenURL(string url) => Engine.OpenedUrls.Add(url);

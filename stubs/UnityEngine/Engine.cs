@@ -18,6 +18,7 @@ namespace StandIn
 
         public static string DataPath { get; set; } = Path.Combine(Path.GetTempPath(), "standin-data");
         public static string Identifier { get; set; } = "com.example.ninjaarena";
+        public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
         public static string DeviceId { get; } = "standin-device-0001";
         public static string AdvertisingId { get; } = "standin-ad-0001";
         public static readonly List<string> OpenedUrls = new List<string>();

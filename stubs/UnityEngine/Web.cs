@@ -7,7 +7,7 @@ using StandIn;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly WebCall call;
 
@@ -33,6 +33,9 @@ namespace UnityEngine
 
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) =>
             new AudioClip { name = Path.GetFileNameWithoutExtension(call.request.Path) };
+
+        // Releases the answer.
+        public void Dispose() => call.response = null;
     }
 }
 
@@ -62,7 +65,7 @@ namespace UnityEngine.Networking
         public override bool isDone => call.done;
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         WebCall call;
 
@@ -90,6 +93,12 @@ namespace UnityEngine.Networking
                 if (downloadHandler != null) downloadHandler.data = call.response?.Body;
             };
             return new UnityWebRequestAsyncOperation { call = call };
+        }
+
+        // Releases the download handler's data, as the engine disposes the handlers with the request.
+        public void Dispose()
+        {
+            if (downloadHandler != null) downloadHandler.data = null;
         }
     }
 }
