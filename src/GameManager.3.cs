@@ -156,7 +156,7 @@ public partial class GameManager : MonoBehaviour
 		// criteria set is only checked against the first.
 		for(int i = 0; i < skinsList.Count; i++)
 		{
-			if(skinsList[i].isLocked)
+			if(skinsList[i].isLocked && !unlockedSkinList.Contains(i))
 			{
 				// Kill criteria use >=, while the score and survive-time criteria below use strict
 				// >. For example, a scoreCount of 500 needs 501.
@@ -259,7 +259,7 @@ public partial class GameManager : MonoBehaviour
 		// This is the same rule set, applied to the second skin list, and it fills its own queue.
 		for(int i = 0; i < skinsList2.Count; i++)
 		{
-			if(skinsList2[i].isLocked)
+			if(skinsList2[i].isLocked && !unlockedSkinList2.Contains(i))
 			{
 				if(skinsList2[i].killProgressCount > 0)
 				{

@@ -338,7 +338,7 @@ public partial class GameManager : MonoBehaviour
         // several goals is judged only by the earliest one.
         for (int i = 0; i < skinsList.Count; i++)
         {
-            if (skinsList[i].isLocked == true)
+            if (skinsList[i].isLocked == true && !unlockedSkinList.Contains(i))
             {
                 if (skinsList[i].killProgressCount > 0)
                 {
@@ -439,7 +439,7 @@ public partial class GameManager : MonoBehaviour
         // The second skin list uses the same rules and fills its own unlock queue.
         for (int i = 0; i < skinsList2.Count; i++)
         {
-            if (skinsList2[i].isLocked == true)
+            if (skinsList2[i].isLocked == true && !unlockedSkinList2.Contains(i))
             {
                 if (skinsList2[i].killProgressCount > 0)
                 {

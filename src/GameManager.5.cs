@@ -46,8 +46,7 @@ public partial class GameManager : MonoBehaviour
         if (unlockedSkinList.Count > 0)
         {
             getSkinUnlockScreen(skinsList[unlockedSkinList[0]]);
-            // Remove drops the first matching index, so a duplicate entry later in the list
-            // survives and is shown on a later death.
+            // The goal checks queue a skin once, so Remove takes it off the queue for good.
             unlockedSkinList.Remove(unlockedSkinList[0]);
         }
         if (unlockedSkinList2.Count > 0)

@@ -134,7 +134,7 @@ public partial class GameManager : MonoBehaviour
         // a score of exactly 500 does not unlock a skin whose scoreCount is 500.
         for (int i = 0; i < skinsList.Count; i++)
         {
-            if (skinsList[i].isLocked)
+            if (skinsList[i].isLocked && !unlockedSkinList.Contains(i))
             {
                 if (skinsList[i].killProgressCount > 0)
                 {
@@ -242,7 +242,7 @@ public partial class GameManager : MonoBehaviour
         // indexes refer to skinsList2, not to skinsList.
         for (int i = 0; i < skinsList2.Count; i++)
         {
-            if (skinsList2[i].isLocked)
+            if (skinsList2[i].isLocked && !unlockedSkinList2.Contains(i))
             {
                 if (skinsList2[i].killProgressCount > 0)
                 {
@@ -554,7 +554,7 @@ public partial class GameManager : MonoBehaviour
         for (int index = 0; index < skinsList.Count; index++)
         {
             var skin = skinsList[index];
-            if (!skin.isLocked)
+            if (!skin.isLocked || unlockedSkinList.Contains(index))
             {
                 continue;
             }
@@ -618,7 +618,7 @@ public partial class GameManager : MonoBehaviour
         for (int index = 0; index < skinsList2.Count; index++)
         {
             var skin = skinsList2[index];
-            if (!skin.isLocked)
+            if (!skin.isLocked || unlockedSkinList2.Contains(index))
             {
                 continue;
             }

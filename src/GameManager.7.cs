@@ -161,7 +161,7 @@ public partial class GameManager : MonoBehaviour {
 		// thresholds use >=, while score and time need to be strictly greater. For example, a
 		// scoreCount of 500 needs a score of 501.
 		for (int i = 0; i < skinsList.Count; i++){
-			if (skinsList[i].isLocked){
+			if (skinsList[i].isLocked && !unlockedSkinList.Contains(i)){
 				if (skinsList[i].killProgressCount > 0){
 					if (SaveManager.Instance.state.totalKillCount >= skinsList[i].killProgressCount){
 						unlockedSkinList.Add(i);
@@ -221,7 +221,7 @@ public partial class GameManager : MonoBehaviour {
 		// Same rules for the portrait skin list. Indices stored in unlockedSkinList2 refer to
 		// skinsList2, not skinsList.
 		for (int i = 0; i < skinsList2.Count; i++){
-			if (skinsList2[i].isLocked){
+			if (skinsList2[i].isLocked && !unlockedSkinList2.Contains(i)){
 				if (skinsList2[i].killProgressCount > 0){
 					if (SaveManager.Instance.state.totalKillCount >= skinsList2[i].killProgressCount){
 						unlockedSkinList2.Add(i);

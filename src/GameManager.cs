@@ -229,7 +229,8 @@ public partial class GameManager : MonoBehaviour
         List<string> names2 = new List<string>();
 
         System.Random xing = new System.Random();
-        System.Random ming = new System.Random();
+        // Seeded from the first, so the two don't start from the same clock tick and repeat each other.
+        System.Random ming = new System.Random(xing.Next());
 
         //NOTE:Debug不可见
         Debug.logger.logEnabled = false;
