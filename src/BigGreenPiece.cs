@@ -339,11 +339,11 @@ public class BigGreenPiece : MonoBehaviour
         }
     }
 
-    IEnumerator pushBack(Vector3 ninjaTransform)
+    IEnumerator pushBack(Vector3 ninjaPosition)
     {
         // The target is 4 units straight away from the attacker. Each frame covers 10*deltaTime of
         // the remaining gap, and the push stops within 1 unit.
-        tempPosition = transform.position - ninjaTransform;
+        tempPosition = transform.position - ninjaPosition;
         tempPosition.Normalize();
         tempPosition *= 4;
         tempPosition += transform.position;
@@ -419,7 +419,7 @@ public class BigGreenPiece : MonoBehaviour
         else if ((collision.gameObject.CompareTag("LittleGreenPiece")) || (collision.gameObject.CompareTag("BigGreenPiece")) || (collision.gameObject.CompareTag("Tree")))
         {
             // Obstacles redirect the blob only while it is idle, so a charge is not broken off.
-            if (collision.gameObject.activeSelf && ((int)state == (int)AIState.Idle) && (!isWaiting))
+            if (collision.gameObject.activeSelf && (state == AIState.Idle) && (!isWaiting))
             {
                 getRandomDirection();
             }

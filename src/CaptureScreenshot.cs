@@ -67,16 +67,16 @@ public class CaptureScreenshot : MonoBehaviour
             Destroy(screenshotWithLogoTexture);
         }
 
-        int width1 = Screen.width;
-        int height1 = Screen.height;
+        int screenWidth = Screen.width;
+        int screenHeight = Screen.height;
 
         if (GameManager.Instance.orientationType == GameManager.OrientationType.PORTRAIT)
         {
             screenshotWithLogoTexture = new Texture2D(portraitBackground.width, portraitBackground.height, TextureFormat.RGB24, false);
             screenshotWithLogoTexture.SetPixels(portraitBackground.GetPixels());
 
-            screenshotTexture = ScaledTexture(screenshotTexture, (int)(((float)portraitBackground.height * (float)width1) / height1), portraitBackground.height, FilterMode.Bilinear);
-            screenshotWithLogoTexture.SetPixels((portraitBackground.width - screenshotTexture.width) / 2, 0, screenshotTexture.width, screenshotTexture.height, screenshotTexture.GetPixels()); ;
+            screenshotTexture = ScaledTexture(screenshotTexture, (int)(((float)portraitBackground.height * (float)screenWidth) / screenHeight), portraitBackground.height, FilterMode.Bilinear);
+            screenshotWithLogoTexture.SetPixels((portraitBackground.width - screenshotTexture.width) / 2, 0, screenshotTexture.width, screenshotTexture.height, screenshotTexture.GetPixels());
 
         }
         else
@@ -87,9 +87,9 @@ public class CaptureScreenshot : MonoBehaviour
 
         Destroy(screenshotTexture);
 
-        for (int i = 0, S1_w = iconTexture.width; i < S1_w; i++)
+        for (int i = 0, iconWidth = iconTexture.width; i < iconWidth; i++)
         {
-            for (int j = 0, S1_h = iconTexture.height; j < S1_h; j++)
+            for (int j = 0, iconHeight = iconTexture.height; j < iconHeight; j++)
             {
                 screenshotWithLogoTexture.SetPixel(iconPaddingX + i, iconPaddingY + j, Color.Lerp(screenshotWithLogoTexture.GetPixel(iconPaddingX + i, iconPaddingY + j), iconTexture.GetPixel(i, j), iconTexture.GetPixel(i, j).a));
             }
@@ -111,11 +111,11 @@ public class CaptureScreenshot : MonoBehaviour
         {
             Destroy(screenshotTexture);
         }
-        int width1 = Screen.width;
-        int height1 = Screen.height;
+        int screenWidth = Screen.width;
+        int screenHeight = Screen.height;
 
-        screenshotTexture = new Texture2D(width1, height1, TextureFormat.RGB24, false);
-        screenshotTexture.ReadPixels(new Rect(0, 0, width1, height1), 0, 0);
+        screenshotTexture = new Texture2D(screenWidth, screenHeight, TextureFormat.RGB24, false);
+        screenshotTexture.ReadPixels(new Rect(0, 0, screenWidth, screenHeight), 0, 0);
         screenshotTexture.Apply();
 
         isDone = true;
