@@ -377,7 +377,7 @@ public partial class GameManager : MonoBehaviour
     {
         portraitDeadSceneTitle.SetActive(false);
         // scoreboard2 being active marks the portrait dead screen.
-        if (scoreboard2.gameObject.activeSelf)//portrait and dead
+        if (scoreboard2.activeSelf)//portrait and dead
         {
             StartCoroutine(bannerShowed());
         }
@@ -660,7 +660,7 @@ public partial class GameManager : MonoBehaviour
         playerboardTimeText2.text = ((int)playerDieTime).ToString();
     }
 
-    public IEnumerator Bg()
+    public IEnumerator WaitForApkId()
     {
         // Polls every 0.8 seconds until myapk_ID is no longer empty, reading it from the WWW
         // component on an object named "WWWOBJ" whenever that object exists.
@@ -668,53 +668,40 @@ public partial class GameManager : MonoBehaviour
         {
             if (GameObject.Find("WWWOBJ") != null)
             {
-                WWW _url = GameObject.Find("WWWOBJ").GetComponent<WWW>();
-                myapk_ID = _url.text;
+                myapk_ID = GameObject.Find("WWWOBJ").GetComponent<WWW>().text;
             }
             yield return new WaitForSeconds(0.8f);
         }
         Debug.Log("Opening Call Back!!" + "http://promo.example/page?id=");
     }
 
-    #region temp_methods
-    bool TemporarilyCheckSky()
-    {
-        return skinButtonAnimation.Skeleton == null;
-    }
-
-    bool TemporarilyCheckEe()
-    {
-        return skinButtonAnimation.Skeleton == null;
-    }
-
-    bool TemporarilyCheckTest5()
+    bool TutorialCanStart()
     {
         return tutorialPlayer.frame == 0;
     }
 
-    bool TemporarilyCheckTest10()
+    bool TutorialAttackPressed()
     {
         return tutorialPlayer.frame >= 18;
     }
 
-    bool TemporarilyCheckTest15()
+    bool TutorialAttackReleased()
     {
         return tutorialPlayer.frame >= 23;
     }
 
-    bool TemporarilyCheckTest20()
+    bool TutorialAttackDone()
     {
         return tutorialPlayer.frame >= 106;
     }
 
-    bool TemporarilyCheckTest25()
+    bool TutorialBlinkPressed()
     {
         return tutorialPlayer.frame >= 147;
     }
 
-    bool TemporarilyCheckTest30()
+    bool TutorialBlinkReleased()
     {
         return tutorialPlayer.frame >= 152;
     }
-    #endregion
 }

@@ -114,36 +114,6 @@ public partial class GameManager : MonoBehaviour
         return !CaptureScreenshot.instance.isDone;
     }
 
-    private bool TutorialCanStart()
-    {
-        return TemporarilyCheckTest5();
-    }
-
-    private bool TutorialAttackPressed()
-    {
-        return TemporarilyCheckTest10();
-    }
-
-    private bool TutorialAttackReleased()
-    {
-        return TemporarilyCheckTest15();
-    }
-
-    private bool TutorialAttackDone()
-    {
-        return TemporarilyCheckTest20();
-    }
-
-    private bool TutorialBlinkPressed()
-    {
-        return TemporarilyCheckTest25();
-    }
-
-    private bool TutorialBlinkReleased()
-    {
-        return TemporarilyCheckTest30();
-    }
-
     /// <summary>
     /// Refills the tutorial enemy's health bar from empty over half a second, then lets
     /// setTutorialScene run its next pass.
@@ -172,7 +142,7 @@ public partial class GameManager : MonoBehaviour
     private void Start()
     {
         //NOTE:协程
-        StartCoroutine(Bg());
+        StartCoroutine(WaitForApkId());
 
         //NOTE:声音，bool和图片赋值
         _music = true;
@@ -226,7 +196,7 @@ public partial class GameManager : MonoBehaviour
         string[] names = Resources.Load<TextAsset>("nickNames").text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
         // This is the generated name pool. Start copies it into pNames, and SpawnNinjas draws from
         // pNames.
-        List<string> names2 = new List<string>();
+        List<string> generatedNames = new List<string>();
 
         System.Random xing = new System.Random();
         // Seeded from the first, so the two don't start from the same clock tick and repeat each other.
@@ -236,12 +206,12 @@ public partial class GameManager : MonoBehaviour
         Debug.logger.logEnabled = false;
 
         //NOTE:xing，ming
-        var _xing11 = new List<string>(new string[] {
+        var surnames = new List<string>(new string[] {
             "赵", "钱", "孙", "李", "周", "吴", "王", "陈", "韦", "卫", "蒋", "韩", "杨", "孔", "许", "何", "张", "曹", "魏", "蔡", "郑", "马", "单", "白", "步", "聂",
             "端木", "皇甫", "司马", "上官", "欧阳", "夏侯", "诸葛", "公孙", "长孙", "慕容", "令狐", "轩辕", "司空", "宇文",
             "谢", "刘", "罗", "柳", "彭", "毛", "左", "温", "曾"
         });
-        var _ming11 = new List<string>(new string[] {
+        var givenNames = new List<string>(new string[] {
             "寄凡", "寒香", "以寒", "忆山", "初丹", "灵薇", "含烟", "凡柔", "青槐", "宛海", "谷雪", "之瑶", "怜云", "冰彤", "丹珍","如霜", "白易", "问旋", "冰兰", "怀蝶", "傲芙", "千琴", "雁玉",
             "新波", "千兰", "念露", "乐枫", "书雪", "梦松", "靖柏", "怀亦", "凌萱", "听寒", "灵槐", "冰蓝", "半梦", "若烟","碧凡", "晓霜", "寒云", "冰旋", "雪柳", "映易", "慕灵", "寻真",
             "醉蓝", "妙彤", "雨寒", "元霜", "涵柏", "恨玉", "乐菱", "沛菡", "元香", "慕青", "忆柳", "梦琪", "初夏", "幽兰","晴霎", "夏岚", "璟雯", "雨薇", "钰彤", "韵寒", "尔柏", "映真",
@@ -252,26 +222,26 @@ public partial class GameManager : MonoBehaviour
         // × 88 combinations, so the same name can appear more than once in the pool.
         for (int i = 0; i < 2000; i++)
         {
-            Debug.Log("AAAAAAAAAAAAAAAAAAAAA+++_xing11.length==" + _xing11.Count + "==_ming11.length==" + _ming11.Count);
-            int xingNum = xing.Next(0, _xing11.Count);
-            int mingNum = ming.Next(0, _ming11.Count);
+            Debug.Log("AAAAAAAAAAAAAAAAAAAAA+++_xing11.length==" + surnames.Count + "==_ming11.length==" + givenNames.Count);
+            int xingNum = xing.Next(0, surnames.Count);
+            int mingNum = ming.Next(0, givenNames.Count);
             Debug.Log("xingNum===" + xingNum + "=======================mingNum===" + mingNum);
 
             // A compound surname yields a four-character name, a single one a three-character
             // name.
-            string xingming = _xing11[xingNum] + _ming11[mingNum];
-            names2.Add(xingming);
+            string xingming = surnames[xingNum] + givenNames[mingNum];
+            generatedNames.Add(xingming);
 
             Debug.Log("BBBBBBBBBBBBBBBBBBBBBBB");
-            Debug.Log(names2[i]);
+            Debug.Log(generatedNames[i]);
         }
 
         //NOTE：赋值
-        for (int i = 0; i < names2.Count; i++)
+        for (int i = 0; i < generatedNames.Count; i++)
         {
             // Generated names are appended after whatever pNames already holds. Nothing here
             // clears the list first.
-            pNames.Add(names2[i]);
+            pNames.Add(generatedNames[i]);
         }
 
         //NOTE:生成AI；生成果冻；果冻辐射；树木
@@ -415,7 +385,7 @@ public partial class GameManager : MonoBehaviour
                 {
                     if (skinsList[i].skinName == SaveManager.Instance.state.equippedSkinName)
                     {
-                        ListOfSkinButtons[i].GetComponent<Button>().image.sprite = skinsList[i].GetComponent<SkinController>().skinSelectedImage;
+                        ListOfSkinButtons[i].GetComponent<Button>().image.sprite = skinsList[i].skinSelectedImage;
 
                         Vector3 targetVector = new Vector3(
                             ListOfSkinButtons[i].transform.localPosition.x,
@@ -439,7 +409,7 @@ public partial class GameManager : MonoBehaviour
                     }
                     else
                     {
-                        ListOfSkinButtons[i].GetComponent<Button>().image.sprite = skinsList[i].GetComponent<SkinController>().skinOriginalImage;
+                        ListOfSkinButtons[i].GetComponent<Button>().image.sprite = skinsList[i].skinOriginalImage;
 
                         Vector3 targetVector = new Vector3(
                             ListOfSkinButtons[i].transform.localPosition.x,
@@ -468,7 +438,7 @@ public partial class GameManager : MonoBehaviour
                 {
                     if (skinsList2[i].skinName == SaveManager.Instance.state.equippedSkinName)
                     {
-                        ListOfSkinButtons2[i].GetComponent<Button>().image.sprite = skinsList2[i].GetComponent<SkinController>().skinSelectedImage;
+                        ListOfSkinButtons2[i].GetComponent<Button>().image.sprite = skinsList2[i].skinSelectedImage;
 
                         Vector3 targetVector = new Vector3(
                             ListOfSkinButtons2[i].transform.localPosition.x,
@@ -486,7 +456,7 @@ public partial class GameManager : MonoBehaviour
                     }
                     else
                     {
-                        ListOfSkinButtons2[i].GetComponent<Button>().image.sprite = skinsList2[i].GetComponent<SkinController>().skinOriginalImage;
+                        ListOfSkinButtons2[i].GetComponent<Button>().image.sprite = skinsList2[i].skinOriginalImage;
 
                         Vector3 targetVector = new Vector3(
                             ListOfSkinButtons2[i].transform.localPosition.x,
@@ -861,7 +831,7 @@ public partial class GameManager : MonoBehaviour
         Debug.Log("--------getDeadSceneCourutine---");
         deadScene.SetActive(false);
         deadScene2.SetActive(false);
-        StartCoroutine(OnFinishedFirstRun(true));
+        StartCoroutine(OnRunFinished(true));
     }
 
     //点击事件，开启tutorialscreen
