@@ -188,7 +188,7 @@ public partial class GameManager : MonoBehaviour
 	/// Runs once when a run ends. It saves the stats, queues skin unlocks, and then shows the rate
 	/// popup, screenshot screen, revive offer or dead scene, in that order of priority.
 	/// </summary>
-	public IEnumerator OnFinishedFirstRun(bool isDeath)
+	public IEnumerator OnRunFinished(bool isDeath)
 	{
 		// The finished-run event and the ad game count fire only on death, not on other ways a run
 		// can end.

@@ -741,8 +741,7 @@ public partial class GameManager : MonoBehaviour
                 playerController.isStartingFromRevive = false;
 
                 // Only the canvas and dead screen for the current orientation are activated.
-                bool isPortrait = orientationType == OrientationType.PORTRAIT;
-                if (isPortrait)
+                if (orientationType == OrientationType.PORTRAIT)
                 {
                     UICanvasPortrait.SetActive(true);
                     deadScene2.SetActive(true);

@@ -274,8 +274,8 @@ public partial class GameManager : MonoBehaviour
             yield return new WaitUntil(() => isPlayerTutorialStarted);
 
             // change texts and panels
-            tutorialText.GetComponent<Text>().text = "挥动你的剑击杀别人!";
-            tutorialText2.GetComponent<Text>().text = "挥动你的剑击杀别人!";
+            tutorialText.text = "挥动你的剑击杀别人!";
+            tutorialText2.text = "挥动你的剑击杀别人!";
 
             tutorialBlinkButton.GetComponent<RectTransform>().localScale = Vector3.one;
             tutorialBlinkButton.SetActive(false);
@@ -302,14 +302,14 @@ public partial class GameManager : MonoBehaviour
             tutorialAttackButton2.GetComponent<RectTransform>().localScale = Vector3.one;
 
             yield return new WaitUntil(() => isPlayerTutorialAttackedSecondEnemy);
-            tutorialText.GetComponent<Text>().text = "用你的瞬移逃跑!";
+            tutorialText.text = "用你的瞬移逃跑!";
             tutorialAttackButton.SetActive(false);
             tutorialBlinkButton.SetActive(true);
 
             tutorialAttackButton2.SetActive(false);
             tutorialBlinkButton2.SetActive(true);
 
-            tutorialText2.GetComponent<Text>().text = "用你的瞬移逃跑!";
+            tutorialText2.text = "用你的瞬移逃跑!";
 
             yield return new WaitUntil(() => isPlayerTutorialPressedSecondButton);
             tutorialBlinkButton.GetComponent<RectTransform>().localScale = buttonClickScale;
