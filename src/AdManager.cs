@@ -149,7 +149,7 @@ public class AdManager : MonoBehaviour
     {
         // Reward and completion notices from the SDK are turned off. Results reach listeners only
         // through OnRewardedAdResult and OnInterstitialAdResult.
-        FyberPlugin.Fyber.With(APP_ID).WithSecurityToken(SECURITY_TOKEN).Start().NotifyUserOnReward(false).NotifyUserOnCompletion(false);
+        Fyber.With(APP_ID).WithSecurityToken(SECURITY_TOKEN).Start().NotifyUserOnReward(false).NotifyUserOnCompletion(false);
         FyberPlugin.FyberLogger.EnableLogging(false);
 
         // The interstitial countdown starts at launch, so CanShowInterstitialAd is false for the

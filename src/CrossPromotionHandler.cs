@@ -86,8 +86,7 @@ public class CrossPromotionHandler : MonoBehaviour
     {
         advertisingId = null;
         headers["Content-Type"] = "application/json";
-        RuntimePlatform p = Application.platform;
-        runtimePlatform = p.ToString();
+        runtimePlatform = Application.platform.ToString();
         // Where the identifier can't be asked for, no callback comes: the requests go without it.
         if (!UnityEngine.Application.RequestAdvertisingIdentifierAsync(HandleAdvertisingIdentifierCallback))
             advertisingId = string.Empty;
@@ -130,8 +129,8 @@ public class CrossPromotionHandler : MonoBehaviour
 
         byte[] send_data = System.Text.Encoding.UTF8.GetBytes(dataJSON);
         using var request = new UnityWebRequest(crossPromotionURL + "/api/ads", "POST");
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(send_data);
-        request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        request.uploadHandler = new UploadHandlerRaw(send_data);
+        request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json");
         request.timeout = timeOut;
         yield return request.Send();

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Funly.SkyStudio;
 using TMPro;
 using UnityEngine.UI;
-using Fyber;
 
 public partial class GameManager : MonoBehaviour 
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Audio;
-using Fyber;
 
 public partial class GameManager : MonoBehaviour {
 	public delegate void GameActions();

@@ -2,8 +2,6 @@
 using System;
 using StandIn;
 
-namespace Fyber { static class Imported { } }
-
 namespace FyberPlugin
 {
     public enum AdFormat { INTERSTITIAL, REWARDED_VIDEO, BANNER }
