@@ -99,7 +99,7 @@ public class AIManager : MonoBehaviour
         nearestGreenPieceDistance = Vector3.Distance(myPosition, nearestGreenPiece.position);
         for (int i = 1; i < greenPieces.Count; i++)
         {
-            if (greenPieces[i].gameObject.activeSelf)
+            if (greenPieces[i].activeSelf)
             {
                 tempNearestDistance = Vector3.Distance(greenPieces[i].transform.position, myPosition);
                 if (tempNearestDistance < nearestGreenPieceDistance)

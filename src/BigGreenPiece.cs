@@ -171,7 +171,7 @@ public class BigGreenPiece : MonoBehaviour
 
     void AttackAI()
     {
-        if (!nearestNinja.GetComponent<Ninja>().isDead)
+        if (!nearestNinja.isDead)
         {
             // Speed rises to attackSpeed only within 3 units. Farther out it keeps whatever speed
             // was last set.

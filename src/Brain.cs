@@ -78,9 +78,9 @@ public class Brain : MonoBehaviour
         {
             // Vector2.Angle is unsigned (0–180), so the sign of the cross product's z picks the
             // side and turns the result into 0–360 counter-clockwise from +x.
-            cross = Vector3.Cross(new Vector2(1, 0), direction);
+            cross = Vector3.Cross(right, direction);
 
-            angle = Vector2.Angle(new Vector2(1, 0), direction);
+            angle = Vector2.Angle(right, direction);
             if (cross.z < 0)
             {
                 angle = 360 - angle;
@@ -122,7 +122,7 @@ public class Brain : MonoBehaviour
                         case AIState.Farming:
                             // Farming, Targetting and Defending expect their nearest reference to
                             // be set, because its position is read here to build the argument.
-                            HitTree(ownerNinja.nearestTree.transform.position - transform.position);
+                            HitTree(ownerNinja.nearestTree.position - transform.position);
                             break;
                         case AIState.Targetting:
                             TargetAI(ownerNinja.nearestNinja.transform.position - transform.position);
@@ -170,12 +170,12 @@ public class Brain : MonoBehaviour
     {
         if (ownerNinja.nearestNinja != null && Vector2.Distance(ownerNinja.nearestNinja.transform.position, transform.position) < 12 && ownerNinja.canSwingSword)
         {
-            if (ownerNinja.swordSize <= ownerNinja.nearestNinja.GetComponent<Ninja>().swordSize)
+            if (ownerNinja.swordSize <= ownerNinja.nearestNinja.swordSize)
             {
                 randomRun = UnityEngine.Random.Range(0, 10);
-                if (randomRun <= 4 && !ownerNinja.nearestNinja.GetComponent<Ninja>().isSwingingSword)
+                if (randomRun <= 4 && !ownerNinja.nearestNinja.isSwingingSword)
                 {
-                    if (!ownerNinja.nearestNinja.GetComponent<Ninja>().isDead)
+                    if (!ownerNinja.nearestNinja.isDead)
                     {
                         newDirection = targetdirection;
                         newDirection.Normalize();
@@ -213,9 +213,9 @@ public class Brain : MonoBehaviour
                     }
                 }
             }
-            else if (ownerNinja.swordSize > ownerNinja.nearestNinja.GetComponent<Ninja>().swordSize)
+            else if (ownerNinja.swordSize > ownerNinja.nearestNinja.swordSize)
             {
-                if (!ownerNinja.nearestNinja.GetComponent<Ninja>().isDead)
+                if (!ownerNinja.nearestNinja.isDead)
                 {
                     newDirection = targetdirection;
                     newDirection.Normalize();
@@ -250,9 +250,9 @@ public class Brain : MonoBehaviour
     /// </summary>
     public void DefendAI(Vector2 targetdirection)
     {
-        if (ownerNinja.nearestGreenPiece != null && Vector2.Distance(ownerNinja.nearestGreenPiece.transform.position, transform.position) < 10 && ownerNinja.canSwingSword)
+        if (ownerNinja.nearestGreenPiece != null && Vector2.Distance(ownerNinja.nearestGreenPiece.position, transform.position) < 10 && ownerNinja.canSwingSword)
         {
-            if (Vector2.Distance(ownerNinja.nearestGreenPiece.transform.position, transform.position) < 3)
+            if (Vector2.Distance(ownerNinja.nearestGreenPiece.position, transform.position) < 3)
             {
                 newDirection = targetdirection;
                 newDirection.Normalize();
@@ -289,7 +289,7 @@ public class Brain : MonoBehaviour
         isRotating = true;
         yield return new WaitForSeconds(aimTime);
         isRotating = false;
-        if (isAttacking && !ownerNinja.isDead && Vector2.Distance(ownerNinja.nearestGreenPiece.transform.position, transform.position) < 5.5f && ownerNinja.canSwingSword)
+        if (isAttacking && !ownerNinja.isDead && Vector2.Distance(ownerNinja.nearestGreenPiece.position, transform.position) < 5.5f && ownerNinja.canSwingSword)
         {
             ownerNinja.swingSword();
         }
@@ -300,9 +300,9 @@ public class Brain : MonoBehaviour
     /// </summary>
     public void HitTree(Vector2 targetdirection)
     {
-        if (ownerNinja.nearestTree != null && Vector2.Distance(ownerNinja.nearestTree.transform.position, transform.position) < 10 && ownerNinja.canSwingSword)
+        if (ownerNinja.nearestTree != null && Vector2.Distance(ownerNinja.nearestTree.position, transform.position) < 10 && ownerNinja.canSwingSword)
         {
-            if (Vector2.Distance(ownerNinja.nearestTree.transform.position, transform.position) < 4)
+            if (Vector2.Distance(ownerNinja.nearestTree.position, transform.position) < 4)
             {
                 newDirection = targetdirection;
                 newDirection.Normalize();
@@ -315,7 +315,7 @@ public class Brain : MonoBehaviour
         isRotating = true;
         yield return new WaitForSeconds(aimTime);
         isRotating = false;
-        if (!ownerNinja.isDead && Vector2.Distance(ownerNinja.nearestTree.transform.position, transform.position) < 4 && ownerNinja.canSwingSword)
+        if (!ownerNinja.isDead && Vector2.Distance(ownerNinja.nearestTree.position, transform.position) < 4 && ownerNinja.canSwingSword)
         {
             ownerNinja.swingSword();
         }

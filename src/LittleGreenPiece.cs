@@ -143,7 +143,7 @@ public class LittleGreenPiece : MonoBehaviour {
     }
 
     private void AttackAI() {
-        if (!nearestNinja.GetComponent<Ninja>().isDead) {
+        if (!nearestNinja.isDead) {
             // Attack speed applies only within 3 units and is kept until MovementAI sets idleSpeed
             // again. A dead target leaves direction and speed unchanged.
             if (Vector3.Distance(transform.position, nearestNinja.transform.position) < 3f) {

@@ -603,11 +603,11 @@ public class Ninja : MonoBehaviour
             }
         }
     }
-    public void SetName(string jellyname)
+    public void SetName(string newName)
     {
-        gameObject.name = jellyname;
-        ninjaName = jellyname;
-        playerName.text = jellyname;
+        gameObject.name = newName;
+        ninjaName = newName;
+        playerName.text = newName;
     }
     void SetRandomName()
     {
@@ -1067,7 +1067,7 @@ public class Ninja : MonoBehaviour
             if (index <= headShadowList.Count - 3 && !headShadowList[index].gameObject.activeSelf && i >= GameManager.Instance.blinkAnimTime * 100 * indexFactor)
             {
                 headShadowList[index].gameObject.SetActive(true);
-                headShadowList[index].setShadowActive(alphaFactor, blinkHeads.transform.position, body.transform.rotation);
+                headShadowList[index].setShadowActive(alphaFactor, blinkHeads.transform.position, body.rotation);
                 index++;
                 alphaFactor += 0.03f;
                 if (index == 0)
@@ -1125,13 +1125,13 @@ public class Ninja : MonoBehaviour
         yield return new WaitForSeconds(GameManager.Instance.blinkAnimTime * 0.5f - 0.05f);
 
         headShadowList[index].gameObject.SetActive(true);
-        headShadowList[index].setShadowActive(alphaFactor, blinkHeads.transform.position, body.transform.rotation);
+        headShadowList[index].setShadowActive(alphaFactor, blinkHeads.transform.position, body.rotation);
         index++;
         alphaFactor += 0.05f;
         yield return new WaitForSeconds(GameManager.Instance.blinkAnimTime * 0.5f);
 
         headShadowList[index].gameObject.SetActive(true);
-        headShadowList[index].setShadowActive(alphaFactor, blinkHeads.transform.position, body.transform.rotation);
+        headShadowList[index].setShadowActive(alphaFactor, blinkHeads.transform.position, body.rotation);
 
         if (pController != null)
         {
