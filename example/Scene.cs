@@ -35,7 +35,7 @@ public static class Scene
         var camera = New("Main Camera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
-        gm.follow2DCamera = camera.AddComponent<Follow2DCamera>();
+        gm.follow2DCamera = camera.AddComponent<UnityStandardAssets._2D.Camera2DFollow>();
 
         var landscape = Canvas(gm, "UICanvasLandscape", "");
         var portrait = Canvas(gm, "UICanvasPortrait", "2");

@@ -35,7 +35,7 @@ public partial class GameManager : MonoBehaviour
     public List<int> unlockedSkinList2 = new List<int>();
     public GameObject treePrefab;
     public Transform idleBlinkHeadsParent;
-    public Follow2DCamera follow2DCamera;
+    public UnityStandardAssets._2D.Camera2DFollow follow2DCamera;
     public EventSystem eventSystem;
     public CnControls.SimpleJoystick joyStick, joyStick2;
     public VideoPlayer tutorialPlayer;

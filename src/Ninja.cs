@@ -712,7 +712,7 @@ public class Ninja : MonoBehaviour
 
             bonusScoreText.gameObject.SetActive(false);
             // Clears any damping left over from a dash, so the camera snaps straight to the spawn.
-            Camera.main.GetComponent<Follow2DCamera>().damping = 0;
+            Camera.main.GetComponent<Camera2DFollow>().damping = 0;
         }
     }
     public void swingSword()
@@ -1035,7 +1035,7 @@ public class Ninja : MonoBehaviour
             {
                 // The camera lags during the dash. blinkAnim eases the damping back to 0
                 // afterwards.
-                Camera.main.GetComponent<Follow2DCamera>().damping = GameManager.Instance.blinkCameraDamping;
+                Camera.main.GetComponent<Camera2DFollow>().damping = GameManager.Instance.blinkCameraDamping;
             }
             canBlink = false;
             isBlinking = true;
@@ -1139,10 +1139,10 @@ public class Ninja : MonoBehaviour
             // to exactly 0.
             for (int i = 0; i < GameManager.Instance.dampingReverseTime * 100; i++)
             {
-                Camera.main.GetComponent<Follow2DCamera>().damping -= (GameManager.Instance.blinkCameraDamping / (GameManager.Instance.dampingReverseTime * 100));
+                Camera.main.GetComponent<Camera2DFollow>().damping -= (GameManager.Instance.blinkCameraDamping / (GameManager.Instance.dampingReverseTime * 100));
                 yield return new WaitForSeconds(0.01f);
             }
-            Camera.main.GetComponent<Follow2DCamera>().damping = 0;
+            Camera.main.GetComponent<Camera2DFollow>().damping = 0;
         }
     }
 

@@ -6,5 +6,4 @@ namespace ElephantSDK { static class Imported { } }
 namespace Funly.SkyStudio { static class Imported { } }
 namespace TMPro { static class Imported { } }
 namespace PathologicalGames { static class Imported { } }
-namespace UnityStandardAssets._2D { static class Imported { } }
 namespace UnityEngine.SceneManagement { static class Imported { } }
